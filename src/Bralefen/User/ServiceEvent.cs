@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Diagnostics.Contracts;
+using St2.Common;
+using LanvaNix.Common;
+using LanvaNix.Network;
+using Solrotix;
+using Bralefen.Types;
+using Bralefen.Common;
+using Bralefen.Protocols;
+using Bralefen.System;
+using Bralefen.Serialization;
+using DerivedSerializer = Bralefen.Serialization.Serializer;
+
+namespace Bralefen.User
+{
+    /// <summary>
+    /// Wraps a service event type, a service type and a raw payload buffer for sending.
+    /// </summary>
+    public class ServiceEvent : Serializable
+    {
+        public ServiceEventType serviceEventType { get; set; }
+        protected ServiceType type { get; set; }
+        protected MemoryStream buffer { get; set; }
+
+        /// <summary>
+        /// MAX with SYSTEM marks an event not yet filled in, used as the target for
+        /// deserialization.
+        /// </summary>
+        public ServiceEvent() 
+            : this(ServiceEventType.MAX, ServiceType.SYSTEM) { }
+
+        public ServiceEvent(ServiceEventType serviceEventType, ServiceType type)
+        {
+            this.serviceEventType = serviceEventType;
+            this.type = type;
+            this.buffer = new MemoryStream();
+        }
+
+        public ServiceEvent(ServiceEventType serviceEventType, ServiceType type, MemoryStream stream)
+        {
+            this.serviceEventType = serviceEventType;
+            this.type = type;
+            // Wraps the source's whole underlying buffer, which can be longer than its written
+            // length, so trailing unused bytes are included.
+            this.buffer = new MemoryStream(stream.GetBuffer());
+        }
+        
+        #region Serialization
+
+        public void GetObjectData(SerializationInfo info)
+        {
+            info.AddValue(()=>this.serviceEventType);
+            info.AddValue(()=>this.type);
+            info.AddValue(()=>this.buffer);
+        }
+        
+        #endregion
+    }
+}
