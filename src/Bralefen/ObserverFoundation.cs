@@ -16,6 +16,12 @@ namespace Bralefen
 		{
 		}
 		// Classes
+		/// <summary>
+		/// Tag that selects the erase overload of ItemUpdate.
+		/// </summary>
+		public class ToErase
+		{
+		}
 		public class ItemUpdate
 		{
 			// Constructors

@@ -1,14 +1,11 @@
 using System;
 using System.IO;
 using System.Diagnostics.Contracts;
-using St2.Common;
-using LanvaNix.Common;
 using LanvaNix.Network;
 using Solrotix;
 using Bralefen.Types;
 using Bralefen.Common;
 using Bralefen.Protocols;
-using Bralefen.System;
 using Bralefen.Serialization;
 using DerivedSerializer = Bralefen.Serialization.Serializer;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Bralefen.Types;
 using Bralefen.User.Message;
-using Bralefen.Frame.Message;
 
 namespace Bralefen.User.Finance
 {

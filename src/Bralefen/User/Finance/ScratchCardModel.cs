@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Bralefen.Service.Core;
 using Bralefen.Types;
 using Bralefen.User;
 using Bralefen.User.Detail;
@@ -11,12 +10,7 @@ using Bralefen.Serialization;
 using Solrotix;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using Bralefen.Content;
 using System.Xml.Xsl;
-using Bralefen.Content.Core;
-using Bralefen.Service.User;
-using Bralefen.Service.Core.Db;
-using Bralefen.Service.Channel;
 
 namespace Bralefen.User.Finance
 {

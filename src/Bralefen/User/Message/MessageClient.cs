@@ -120,7 +120,7 @@ namespace Bralefen.User.Message
         {
             // Every outgoing command is nested inside MESSAGE_TO_SERVICE_COMMAND before it goes to
             // the message service.
-            var newCommand = new Command((byte)MessageServiceCommandType.MESSAGE_TO_SERVICE_COMMAND, command);
+            var newCommand = new Command((byte)MessageUserToServiceCommandType.ICALLCALL_COMMAND, command);
 
             m_userClient.SendCommandToService(ServiceType.MESSAGE, newCommand);
         }

@@ -1,4 +1,3 @@
-using St2.Common;
 using LanvaNix.Network;
 using Solrotix;
 using Bralefen.Protocols;

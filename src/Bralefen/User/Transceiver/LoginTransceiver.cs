@@ -1,5 +1,4 @@
 using System.Net;
-using St2.Common;
 using LanvaNix.Network;
 using Solrotix;
 using Bralefen.Protocols;
@@ -41,7 +40,7 @@ namespace Bralefen.User.Transceiver
             Assert.IsTrue(() => { return TransferState.INITIAL == m_transferState; });
 
             var content = new RequestTransferContent(uint.MaxValue, gameName);
-            var command = new Command((byte)LoginToUserCommandType.REQUEST_TRANSFER);
+            var command = new Command((byte)UserToLoginCommandType.REQUEST_TRANSFER);
             command.WriteObject(content);
 
             SendCommand(command);
@@ -90,7 +89,7 @@ namespace Bralefen.User.Transceiver
             Assert.IsTrue(() => { return TransferState.REQUESTING == m_transferState; });
 
             // A non-OK result ends the flow in REJECTED and leaves the base parameters unchanged.
-            if (LoginResult.OK != permitContent.result)
+            if (TransferResult.ALLOWED != permitContent.result)
             {
                 Tracer.WriteWarn(string.Format("Transfer rejected. Result: {0}", permitContent.result));
                 m_transferState = TransferState.REJECTED;

@@ -1,12 +1,8 @@
 using System.Diagnostics.Contracts;
-using St2.Common;
-using LanvaNix.Common;
 using LanvaNix.Network;
 using Solrotix;
 using Bralefen.Common;
-using Bralefen.Consts;
 using Bralefen.Protocols;
-using Bralefen.System;
 using Bralefen.Serialization;
 using Bralefen.Types;
 using Transmitter = LanvaNix.Network.Transmitter;

@@ -1,5 +1,3 @@
-using St2.Common;
-using LanvaNix.Common;
 using Bralefen.Common;
 using System.Collections.Generic;
 using Solrotix;

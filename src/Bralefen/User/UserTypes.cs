@@ -1,0 +1,86 @@
+using System;
+using Bralefen.Common;
+using Bralefen.Types;
+
+namespace Bralefen.User
+{
+    public delegate void CommandHandler(Command command);
+
+    public delegate void ExceptionHandler(Exception exception);
+
+    public enum WebConfigDownloadStatus : byte
+    {
+        FIRST_LOAD = 0,
+        LOADING,
+        LOADED,
+        LOADED_BY_DEFAULT,
+        FAILED,
+        TIMEOUT,
+    }
+
+    public enum WebEnvironmentProductionType : byte
+    {
+        UNKNOWN = 0,
+        PRODUCTION,
+        TESTING,
+        DEVELOPMENT,
+    }
+
+    public enum WebPageKind : byte
+    {
+    }
+
+    public enum UserDisconnectReason : byte
+    {
+    }
+
+    /// <summary>
+    /// Commands to and from one service, made by IUserClient.CreateServiceClient.
+    /// </summary>
+    public interface IServiceClientForUser
+    {
+        void SendCommand(Command command);
+        void RemoveCommandHandler(CommandHandler handler);
+        IUserClient userClient { get; }
+    }
+
+    /// <summary>
+    /// The game's side of a game client.
+    /// </summary>
+    public interface IGameClientCallbacks
+    {
+    }
+
+    /// <summary>
+    /// The game's side of a user client.
+    /// </summary>
+    public interface IUserClientCallbacks
+    {
+    }
+
+    public interface IGameClient
+    {
+        void SendCommand(Command command);
+    }
+}
+
+namespace Bralefen.User.Detail
+{
+    /// <summary>
+    /// What the user's own models (messages, ranking) may ask of the user client.
+    /// </summary>
+    public interface IUserClientSealed : IUserClient
+    {
+        void SendCommandToService(ServiceType serviceType, Command command);
+        void SendPassCommandToGame(uint gameIndex, Command command);
+    }
+}
+
+namespace Bralefen.User.Login
+{
+    public enum ConnectFailedReason : byte
+    {
+        LOGIN_FAILED = 0,
+        VERIFY_FAILED,
+    }
+}
