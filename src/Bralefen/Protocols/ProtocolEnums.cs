@@ -71,3 +71,15 @@ namespace Bralefen.Protocols
         public byte style { get; set; }
     }
 }
+
+namespace Bralefen.Protocols
+{
+    /// <summary>
+    /// Base server to user; commands from a game or a service come wrapped as a RedirectContent.
+    /// </summary>
+    public enum BaseToUserCommandType : byte
+    {
+        REDIRECT_FROM_GAME = 16,
+        REDIRECT_FROM_SERVICE = 18,
+    }
+}

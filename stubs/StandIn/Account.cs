@@ -1,0 +1,16 @@
+// Stand-in game servers: one account of data/accounts.json.
+namespace StandIn
+{
+    public class Account
+    {
+        public string userName = string.Empty;
+        public string password = string.Empty;
+        public string nickname = string.Empty;
+        public uint accountId;
+        public int money;
+        /// <summary>The captcha answer the verify server expects for this user.</summary>
+        public uint captchaCode;
+        /// <summary>The check key a login with this key instead of a password must carry.</summary>
+        public uint checkKey;
+    }
+}

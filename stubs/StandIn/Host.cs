@@ -1,0 +1,75 @@
+// Stand-in game servers: holds the state every part shares (the data files, the accounts, one
+// lock) and starts the servers.
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using Bralefen.Serialization;
+using Bralefen.Types;
+
+namespace StandIn
+{
+    public class Host
+    {
+        public static readonly JsonSerializerOptions jsonOptions = new JsonSerializerOptions
+        {
+            IncludeFields = true,
+            WriteIndented = true,
+            ReadCommentHandling = JsonCommentHandling.Skip,
+        };
+
+        /// <summary>Every handler runs under this lock.</summary>
+        public readonly object sync = new object();
+
+        public Host(string dataDirectory)
+        {
+            Serializer.stringEncoding = SerializationStringEncoding.BIG5;
+            this.dataDirectory = dataDirectory;
+            accounts = LoadData<List<Account>>("accounts.json");
+            baseServer = new BaseServer(this);
+            servers = new List<Server> { baseServer };
+        }
+
+        /// <summary>Starts every server on the port its name is given, or on a free one.</summary>
+        public void Start(Dictionary<string, int> ports)
+        {
+            foreach (Server server in servers)
+            {
+                int port;
+                server.Start(ports != null && ports.TryGetValue(server.name, out port) ? port : 0);
+            }
+        }
+
+        public void Stop()
+        {
+            foreach (Server server in servers)
+            {
+                server.Stop();
+            }
+        }
+
+        public Server FindServer(string name)
+        {
+            return servers.Find(server => server.name == name);
+        }
+
+        public string dataDirectory { get; private set; }
+        public List<Account> accounts { get; private set; }
+        public BaseServer baseServer { get; private set; }
+        public List<Server> servers { get; private set; }
+
+        public T LoadData<T>(string fileName)
+        {
+            return JsonSerializer.Deserialize<T>(File.ReadAllText(Path.Combine(dataDirectory, fileName)), jsonOptions);
+        }
+
+        public Account FindAccount(string userName)
+        {
+            return accounts.Find(account => account.userName == userName);
+        }
+
+        public Account FindAccount(AccountId accountId)
+        {
+            return accounts.Find(account => account.accountId == accountId.id);
+        }
+    }
+}
