@@ -9,16 +9,27 @@ using LanvaNix.Protocols;
 
 namespace StandIn
 {
-    /// <summary>One service the base server relays to, such as FINANCE or MESSAGE.</summary>
+    /// <summary>
+    /// One part of a service the base server relays to, such as FINANCE or MESSAGE. Every part
+    /// registered for a type gets every command of that type and answers those it knows.
+    /// </summary>
     public interface IService
     {
         ServiceType type { get; }
         void OnCommand(Connection user, Command command);
     }
 
+    /// <summary>A game on the base server; its index is its place in the base's game list.</summary>
+    public interface IGame
+    {
+        string name { get; }
+        void OnCommand(Connection user, Command command);
+    }
+
     public class BaseServer : Server
     {
-        private readonly Dictionary<ServiceType, IService> m_services = new Dictionary<ServiceType, IService>();
+        private readonly List<IService> m_services = new List<IService>();
+        private readonly List<IGame> m_games = new List<IGame>();
 
         public BaseServer(Host host)
             : base(host, "base")
@@ -27,7 +38,17 @@ namespace StandIn
 
         public void Register(IService service)
         {
-            m_services[service.type] = service;
+            m_services.Add(service);
+        }
+
+        public void Register(IGame game)
+        {
+            m_games.Add(game);
+        }
+
+        public List<IGame> games
+        {
+            get { return m_games; }
         }
 
         /// <summary>The connected user of that account, or null.</summary>
@@ -40,6 +61,12 @@ namespace StandIn
         public void SendFromService(Connection user, ServiceType type, Command command)
         {
             user.Send(Wrap((byte)BaseToUserCommandType.REDIRECT_FROM_SERVICE, (uint)type, command));
+        }
+
+        /// <summary>Sends a game's command to a user, wrapped with the game's index.</summary>
+        public void SendFromGame(Connection user, IGame game, Command command)
+        {
+            user.Send(Wrap((byte)BaseToUserCommandType.REDIRECT_FROM_GAME, (uint)m_games.IndexOf(game), command));
         }
 
         public override LoginPermissionData OnLogin(Connection connection, LoginPermissionData data)
@@ -55,16 +82,23 @@ namespace StandIn
 
         public override void OnCommand(Connection connection, Command command)
         {
+            Command inner;
             switch ((UserToBaseCommandType)command.type)
             {
                 case UserToBaseCommandType.REDIRECT_TO_SERVICE:
                 case UserToBaseCommandType.PASS_TO_SERVICE:
-                    Command inner;
-                    uint index = Unwrap(command, out inner);
-                    IService service;
-                    if (m_services.TryGetValue((ServiceType)index, out service))
+                    ServiceType type = (ServiceType)Unwrap(command, out inner);
+                    foreach (IService service in m_services.FindAll(s => s.type == type))
                     {
                         service.OnCommand(connection, inner);
+                    }
+                    break;
+                case UserToBaseCommandType.REDIRECT_TO_GAME:
+                case UserToBaseCommandType.PASS_TO_GAME:
+                    uint index = Unwrap(command, out inner);
+                    if (index < m_games.Count)
+                    {
+                        m_games[(int)index].OnCommand(connection, inner);
                     }
                     break;
             }
