@@ -18,8 +18,8 @@ namespace LanvaNix.Protocols
 		/// </summary>
 		public byte contentLength
 		{
-			// Casting to byte means content over 255 characters sends a wrapped length.
-			get { return (byte)(m_content.Length); }
+			// The length counts the Big5 bytes written; over 255 bytes it wraps.
+			get { return (byte)(Big5Converter.ToBig5(m_content).Length); }
 			private set { /* nothing */ }
 		}
 

@@ -424,6 +424,7 @@ namespace Bralefen.User.Message
             glObj.senderName = reciver;
             glObj.title = title;
             glObj.content = content;
+            glObj.size = Big5Converter.ToBig5(content).Length;
             glObj.type = (int)GT_MAIL_TYPE.NORMAL;
             // The outgoing record puts the user in toUser and the recipient in senderName, as the
             // server reads them.
@@ -533,8 +534,7 @@ namespace Bralefen.User.Message
             }
             else
             {
-                // The outstanding index is not cleared on failure, so later deletes stay queued
-                // until the timer, which also waits on it.
+                m_nowDeleteIndex = -1;
                 if (OnDeleteMailFailEvent != null) OnDeleteMailFailEvent();   
             }
         }
@@ -550,7 +550,7 @@ namespace Bralefen.User.Message
                 case MailSucessFailState.INSERT_FAIL: OnReceiveSendMail(false); break;
                 case MailSucessFailState.DELETE_FAIL:OnReceiveDeleteMail(false); break;
 
-                case MailSucessFailState.GETCONTENT_FAIL: if (OnGetContentFailEvent != null) OnGetContentFailEvent(); break;
+                case MailSucessFailState.GETCONTENT_FAIL: m_nowRequestContentIndex = -1; if (OnGetContentFailEvent != null) OnGetContentFailEvent(); break;
                 case MailSucessFailState.SELECT_NONE: if (OnIccSelectNoneFailEvent != null) OnIccSelectNoneFailEvent(); break;
                 case MailSucessFailState.SEND_TOOFAST: if (OnIccSendTooFastEvent != null) OnIccSendTooFastEvent(); break;
                 case MailSucessFailState.BOX_FULL: if (OnIccMsgBoxFullEvent != null) OnIccMsgBoxFullEvent(); break;
