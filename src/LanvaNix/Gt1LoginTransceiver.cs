@@ -69,6 +69,11 @@ namespace LanvaNix
             Initialize(gameKind, 0, ipEndPoint);
         }
 
+        public Gt1LoginTransceiver(short gameKind, short resumeGameKind, System.Net.IPEndPoint ipEndPoint)
+        {
+            Initialize(gameKind, resumeGameKind, ipEndPoint);
+        }
+
         #endregion
 
         #region PUBLIC_METHODS

@@ -180,6 +180,7 @@ namespace LanvaNix
 				case LegacyVerifyProtocol.HS_GAME2C_ENCODE_PIC:
 					{
 						var encodePic = command.ReadObject<HsEncodePic>();
+						m_hsEncodePic = encodePic;
 						if (null != OnReceiveHsEncodePicEvent)
 						{
 							OnReceiveHsEncodePicEvent(encodePic);

@@ -12,5 +12,10 @@ namespace StandIn
         public uint captchaCode;
         /// <summary>The check key a login with this key instead of a password must carry.</summary>
         public uint checkKey;
+        /// <summary>Non-empty for an account due for transfer: the legacy login's message.</summary>
+        public string transferMessage = string.Empty;
+        /// <summary>The game the account can resume (legacy login command 30), and its title.</summary>
+        public short resumeGameKind;
+        public string resumeGameTitle = string.Empty;
     }
 }

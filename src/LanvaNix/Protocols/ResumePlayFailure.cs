@@ -13,7 +13,7 @@ namespace LanvaNix.Protocols
 
     public void GetObjectData(SerializationInfo info)
     {
-      info.AddValue<string>(() => gameTitle, GAME_TITLE_MAX_LENGTH);
+      info.AddValue<string>(() => gameTitle, StringType.NARROW, GAME_TITLE_MAX_LENGTH);
     }
   }
 }

@@ -64,6 +64,7 @@ namespace Bralefen.User.Login {
         private Bralefen.Types.AccessDenyReason m_accessDeniedReason;
         private HsEncodePic m_hsEncodePic;
         private uint m_verifyConnectTimeout;
+        private uint m_verifyNum;
 
         // 目標遊戲
         private short m_resumeGameKind;
@@ -130,7 +131,12 @@ namespace Bralefen.User.Login {
             // The parameters are copied, so later changes to the caller's object do not affect
             // this login.
             m_connectParams = new ConnectParameters(connectParams);
-            m_verifyTransceiver.RequestToVerifyCode(m_connectParams.userName, verifyNum);
+            // The first request connects to a verify server; each request goes out once the link
+            // is ready (VERIFY_PROCESS).
+            if (null == m_verifyTransceiver) {
+                Init();
+            }
+            m_verifyNum = verifyNum;
         }
 
         /**
@@ -175,13 +181,18 @@ namespace Bralefen.User.Login {
          *  @param connectParams 登入參數
          */
         public void DirectLoginWithCheckKey(ConnectParameters connectParams) {
+            m_bDirectlyConnectToBase = false;
             m_connectParams = new ConnectParameters(connectParams);
             ConnectToLogin(new HsEncodeResult(), true);
         }
 
         // 初始化登入處理器
         private void Init() {
-            
+            m_verifyTransceiver = new VerifyTransceiver();
+            m_verifyTransceiver.OnReceiveHsEncodePicEvent += OnReceiveHsEncodePic;
+            m_verifyTransceiver.OnReceiveHsEncodeResultEvent += OnReceiveHsEncodeResult;
+            m_verifyTransceiver.OnAccessDeniedEvent += OnAccessDenied;
+            m_state.Transit(LoginModelState.CONNECT_TO_VERIFY);
         }
 
         /**
@@ -202,7 +213,7 @@ namespace Bralefen.User.Login {
                         }
 
                         if (!connected) {
-                            m_state.Transit(LoginModelState.CONNECT_FAILED);
+                            OnConnectVerifyFailed();
                             break;
                         }
                         // MainProcess still runs below in this same tick, after the state has
@@ -226,6 +237,10 @@ namespace Bralefen.User.Login {
                 case LoginModelState.VERIFY_PROCESS:
                     // 驗證中...
                     m_verifyTransceiver.MainProcess();
+                    if (0 != m_verifyNum && m_verifyTransceiver.isReady) {
+                        m_verifyTransceiver.RequestToVerifyCode(m_connectParams.userName, m_verifyNum);
+                        m_verifyNum = 0;
+                    }
                     break;
                 #endregion
 
@@ -243,7 +258,7 @@ namespace Bralefen.User.Login {
                             // CONNECT_FAILED.
                             m_state.Transit(LoginModelState.WAITING_VERIFY_RECONNECT);
                         } else {
-                            m_state.Transit(LoginModelState.CONNECT_FAILED);
+                            OnConnectVerifyFailed();
                         }
 
                         m_verifyTransceiver.MainProcess();
@@ -458,8 +473,9 @@ namespace Bralefen.User.Login {
         private void ConnectToLogin(HsEncodeResult hsEncodeResult, bool checkKeyUsed) {
             // Each call builds a new transceiver and subscribes this model's handlers to it.
             // Handlers added to an earlier transceiver are not removed here.
-            m_loginTransceiver = new Gt1LoginTransceiver(m_gameKind, m_connectParams.ipEndpoint);
+            m_loginTransceiver = new Gt1LoginTransceiver(m_gameKind, m_resumeGameKind, m_connectParams.ipEndpoint);
             m_loginTransceiver.OnFoundCentralStatus += OnFoundCentralStatusByGt1Login;
+            m_loginTransceiver.OnAccountTransfered += OnAccountTransfered;
             m_loginTransceiver.OnAccessDeniedEvent += OnAccessDenied;
             m_loginTransceiver.OnTransferFailedNoNickname += OnTransferFailedNoNickname;
             m_loginTransceiver.OnTransferFailedVersionInvaild += OnTransferFailedVersionInvaild;
