@@ -69,6 +69,31 @@ namespace Bralefen.Tests
         }
 
         [Fact]
+        public void NoVerifyServerFailsTheCaptcha()
+        {
+            Server[] servers = { StandInFixture.host.FindServer("verify"), StandInFixture.host.FindServer("verify2") };
+            bool failed = false;
+            m_model.OnConnectFailedByVerifyEvent += () => failed = true;
+            try
+            {
+                foreach (Server server in servers)
+                {
+                    server.Stop();
+                }
+                m_model.RequestToVerifyCode(Cp("alice", "alicepw"), 4);
+                Assert.True(Poll(() => failed));
+                Assert.Equal(ConnectFailedReason.VERIFY_FAILED, m_model.connectFailedReason);
+            }
+            finally
+            {
+                foreach (Server server in servers)
+                {
+                    server.Start(server.port);
+                }
+            }
+        }
+
+        [Fact]
         public void VerifyTransceiverKeepsThePictures()
         {
             var verify = new VerifyTransceiver();
