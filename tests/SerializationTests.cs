@@ -1,5 +1,10 @@
+using System;
+using System.Collections.Generic;
 using Bralefen.Common;
 using Bralefen.Serialization;
+using Bralefen.Types;
+using Bralefen.User.Message;
+using Bralefen.User.TreasureChest;
 using LanvaNix.Protocols;
 using Xunit;
 
@@ -12,18 +17,100 @@ namespace Bralefen.Tests
             Serializer.stringEncoding = SerializationStringEncoding.BIG5;
         }
 
-        [Fact]
-        public void LoginPermissionDataRoundTripsThroughCommand()
+        private static T RoundTrip<T>(T value) where T : new()
         {
-            var data = new LoginPermissionData { version = 17, userName = "player1", password = "pw", idx = 3, checkkey = 77, clientId = 9, permission = 1 };
             var command = new Command(1);
-            command.WriteObject(data);
-            command.ResetContentPosition();
-            var back = command.ReadObject<LoginPermissionData>();
-            Assert.Equal(50, command.contentLength);
-            Assert.Equal("player1", back.userName);
-            Assert.Equal(77u, back.checkkey);
-            Assert.Equal(9, back.clientId);
+            command.WriteObject(value);
+            var copy = new Command();
+            copy.Deserialize(new System.IO.MemoryStream(Serialize(command)));
+            return copy.ReadObject<T>();
+        }
+
+        private static byte[] Serialize(Command command)
+        {
+            var stream = new System.IO.MemoryStream();
+            Serializer.Serialize(stream, command);
+            return stream.ToArray();
+        }
+
+        [Fact]
+        public void ProtocolObjectsRoundTripThroughCommand()
+        {
+            var login = RoundTrip(new LoginPermissionData { userName = "player1", password = "pw", idx = 3, checkkey = 77, clientId = 9, permission = 1 });
+            Assert.Equal(new object[] { "player1", "pw", 3, 77u, (byte)9, (byte)1 },
+                new object[] { login.userName, login.password, login.idx, login.checkkey, login.clientId, login.permission });
+
+            var end = new DateTime(2026, 12, 24, 8, 30, 0);
+            var chest = RoundTrip(new TreasureChest { index = 5, kind = (TreasureChestKind)2, sellCost = 900, isOnTrading = true, source = "活動寶箱", endTime = end });
+            Assert.Equal(new object[] { 5u, (TreasureChestKind)2, 900u, true, "活動寶箱", end },
+                new object[] { chest.index, chest.kind, chest.sellCost, chest.isOnTrading, chest.source, chest.endTime });
+
+            const string body = "你好 hello";
+            var mail = RoundTrip(new GtMailInfo { toUser = new UserName("小明", new AccountId(42)), mailIndex = 8, senderName = "系統", title = "禮物", content = body, size = Big5Converter.ToBig5(body).Length });
+            Assert.Equal(new object[] { "小明", 42u, 8, "系統", "禮物", body },
+                new object[] { mail.toUser.nickname, mail.toUser.accountId.id, mail.mailIndex, mail.senderName, mail.title, mail.content });
+        }
+
+        [Fact]
+        public void JsonlizableRoundTripsThroughJsonlization()
+        {
+            var key = new UserClientKey(37) { variation = 4 };
+            string json = Jsonlization.Jsonlize(key);
+            Assert.Equal("{\"gk\":37,\"uct\":1,\"vr\":4}", json);
+
+            var back = new UserClientKey();
+            Jsonlization.Dejsonlize(json, ref back);
+            Assert.Equal(new object[] { (short)37, UserClientType.FLASH, 4u }, new object[] { back.gameKind, back.userClientType, back.variation });
+        }
+
+        [Fact]
+        public void LongListIsSplitAndRebuilt()
+        {
+            var pieces = new List<Command>();
+            var sender = new SequenceCommandSender<AccountId, UserName>(pieces.Add, 40);
+            var items = new List<AccountId>();
+            for (uint i = 0; i < 600; ++i)
+            {
+                items.Add(new AccountId(i));
+            }
+            sender.Send(items, new UserName("尾巴", new AccountId(9)));
+
+            var receiver = new SequenceCommandReceiver<AccountId, UserName>();
+            var ended = new List<bool>();
+            foreach (Command piece in pieces)
+            {
+                piece.ResetContentPosition();
+                ended.Add(receiver.Receive(piece));
+            }
+            Assert.True(pieces.Count > 1);
+            Assert.Equal(pieces.Count - 1, ended.FindIndex(e => e));
+            var rebuilt = new List<AccountId>();
+            receiver.AssignTo(rebuilt);
+            Assert.Equal(items, rebuilt);
+            Assert.Equal("尾巴", receiver.GetExtends().nickname);
+        }
+
+        [Fact]
+        public void LoginCodeGivesConnectParameters()
+        {
+            string code = "16" + Hex("alice", 21) + Hex("pw123", 15);
+            ConnectParameters cp = ConnectParameters.ToParameters(code, false);
+            Assert.Equal(WebDomainType.BEANFUN, cp.userDomain);
+            Assert.Equal("alice", cp.userName.TrimEnd('\0'));
+            Assert.Equal("pw123", cp.password.TrimEnd('\0'));
+            Assert.Equal(WebDomainType.GAMETOWER_WEB, ConnectParameters.ToParameters("gt" + code.Substring(2), true).userDomain);
+
+            Assert.Throws<FormatException>(() => ConnectParameters.ToParameters("16" + new string('z', 72), false));
+        }
+
+        private static string Hex(string text, int length)
+        {
+            string hex = string.Empty;
+            foreach (char c in text.PadRight(length, '\0'))
+            {
+                hex += ((int)c).ToString("x2");
+            }
+            return hex;
         }
     }
 }

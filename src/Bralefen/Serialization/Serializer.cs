@@ -185,18 +185,20 @@ namespace Bralefen.Serialization
 
         /// <summary>
         /// Fixed-width field. The string must fit in length, and the rest is padded with zero
-        /// bytes. The padding is counted in characters, so for example "ab" with length 5 under
-        /// CHAR_ARRAY writes 2 bytes of text and 3 zero bytes.
+        /// bytes up to length bytes, the width the reader takes, so for example "ab" with length 5
+        /// under CHAR_ARRAY writes 2 bytes of text and 3 zero bytes.
         /// </summary>
         public static void Serialize(Stream stream, string value, StringType stringType, short length)
         {
             CheckValueIsNotNull(value);
             CheckStringLength(value, length);
+            long start = stream.Position;
             SerializeString(stream, value, stringType);
+            long written = stream.Position - start;
 
-            if (length > value.Length)
+            if (length > written)
             {
-                short remain = (short)(length - value.Length);
+                short remain = (short)(length - written);
                 byte[] bytes = new byte[remain];
                 stream.Write(bytes, 0, remain);
             }
