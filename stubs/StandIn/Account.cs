@@ -12,5 +12,8 @@ namespace StandIn
         public uint captchaCode;
         /// <summary>The check key a login with this key instead of a password must carry.</summary>
         public uint checkKey;
+        /// <summary>The user's VIP level and the domain (WebDomainType) the user came from.</summary>
+        public byte vipLevel;
+        public byte domain;
     }
 }

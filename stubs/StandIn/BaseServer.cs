@@ -1,6 +1,10 @@
 // Stand-in game servers: the base server. It relays service commands between the user and the
-// stand-in's services.
+// stand-in's services, sends the user's data when the user is ready, and answers themes, career
+// stats and the daily refill from data/base.json.
 using System.Collections.Generic;
+using System.Text;
+using Bralefen;
+using Bralefen.Serialization;
 using Bralefen.Common;
 using Bralefen.Protocols;
 using Bralefen.Types;
@@ -26,14 +30,42 @@ namespace StandIn
         void OnCommand(Connection user, Command command);
     }
 
+    /// <summary>A theme of a game, as data/base.json lists it.</summary>
+    public class Theme
+    {
+        public string name = string.Empty;
+        public string title = string.Empty;
+        public string desc = string.Empty;
+        public uint maxPlayers;
+        public uint numPlayers;
+        public uint maxRooms;
+        public uint numPlayingRooms;
+    }
+
+    /// <summary>data/base.json: themes by game name; career stats and refills by account id.</summary>
+    public class BaseData
+    {
+        public Dictionary<string, List<Theme>> themes = new Dictionary<string, List<Theme>>();
+        public Dictionary<uint, Dictionary<string, string>> careerStats = new Dictionary<uint, Dictionary<string, string>>();
+        public Dictionary<uint, DailyRefillResult> refills = new Dictionary<uint, DailyRefillResult>();
+    }
+
     public class BaseServer : Server
     {
         private readonly List<IService> m_services = new List<IService>();
         private readonly List<IGame> m_games = new List<IGame>();
+        private readonly BaseData m_data;
 
         public BaseServer(Host host)
             : base(host, "base")
         {
+            m_data = host.LoadData<BaseData>("base.json");
+        }
+
+        /// <summary>Whether the base has the game, in its data or registered.</summary>
+        public bool HasGame(string name)
+        {
+            return m_data.themes.ContainsKey(name) || m_games.Exists(g => g.name == name);
         }
 
         public void Register(IService service)
@@ -80,6 +112,45 @@ namespace StandIn
             return Answer(data, PERMISSION_TYPE.OK);
         }
 
+        /// <summary>Sends the user's profile, status, credit, the services and any refill, then tells
+        /// the login server the transfer is complete.</summary>
+        public override void OnReady(Connection connection)
+        {
+            Account account = connection.account;
+            var profile = new Command((byte)BaseToUserCommandType.USER_PROFILE);
+            profile.WriteString(account.userName, StringType.NARROW);
+            profile.WriteString(account.nickname, StringType.WIDE);
+            profile.WriteObject(new AccountId(account.accountId));
+            profile.WriteUint8((byte)Zodiac.ARIES);
+            profile.WriteUint8((byte)Gender.FEMALE);
+            profile.WriteUint8(account.domain);
+            profile.WriteString(account.userName, StringType.NARROW);
+            connection.Send(profile);
+            connection.Send(new Command((byte)BaseToUserCommandType.USER_STATUS, new UserStatus { vipLevel = account.vipLevel }));
+            connection.Send(new Command((byte)BaseToUserCommandType.USER_CREDIT, new UserCredit { money = account.money }));
+            var services = new List<ServiceInfo>();
+            foreach (IService service in m_services)
+            {
+                if (!services.Exists(s => s.serviceType == service.type))
+                {
+                    services.Add(new ServiceInfo(service.type, ServiceUserState.NONE));
+                }
+            }
+            var list = new Command((byte)BaseToUserCommandType.SERVICE_LIST);
+            list.WriteVector(services);
+            connection.Send(list);
+            DailyRefillResult refill;
+            if (m_data.refills.TryGetValue(account.accountId, out refill))
+            {
+                connection.Send(new Command((byte)BaseToUserCommandType.DAILY_REFILL, refill));
+            }
+            var login = host.FindServer("login") as LoginServer;
+            if (login != null)
+            {
+                login.CompleteTransfer(account);
+            }
+        }
+
         public override void OnCommand(Connection connection, Command command)
         {
             Command inner;
@@ -100,6 +171,40 @@ namespace StandIn
                     {
                         m_games[(int)index].OnCommand(connection, inner);
                     }
+                    break;
+                case UserToBaseCommandType.FIND_THEMES:
+                    string game = command.ReadString(StringType.NARROW);
+                    List<Theme> themes;
+                    if (!m_data.themes.TryGetValue(game, out themes))
+                    {
+                        themes = new List<Theme>();
+                    }
+                    var reply = new Command((byte)BaseToUserCommandType.THEMES, game, StringType.NARROW);
+                    reply.WriteInt16((short)themes.Count);
+                    foreach (Theme theme in themes)
+                    {
+                        // The ThemeInfo layout.
+                        reply.WriteString(theme.name, StringType.NARROW);
+                        reply.WriteString(theme.desc, StringType.WIDE);
+                        reply.WriteString(theme.title, StringType.WIDE);
+                        reply.WriteUint32(theme.maxPlayers);
+                        reply.WriteUint32(theme.numPlayers);
+                        reply.WriteUint32(theme.maxRooms);
+                        reply.WriteUint32(theme.numPlayingRooms);
+                        reply.WriteUint8((byte)GameServerType.UNDEF);
+                        reply.WriteUint16(0);
+                    }
+                    connection.Send(reply);
+                    break;
+                case UserToBaseCommandType.QUERY_CAREER_STATS:
+                    var stats = new CareerStats { gameName = command.ReadString(StringType.NARROW) };
+                    Dictionary<string, string> byGame;
+                    string text;
+                    if (m_data.careerStats.TryGetValue(connection.account.accountId, out byGame) && byGame.TryGetValue(stats.gameName, out text))
+                    {
+                        stats.data.Write(Encoding.UTF8.GetBytes(text));
+                    }
+                    connection.Send(new Command((byte)BaseToUserCommandType.CAREER_STATS, stats));
                     break;
             }
         }

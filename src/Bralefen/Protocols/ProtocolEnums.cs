@@ -17,6 +17,8 @@ namespace Bralefen.Protocols
         PASS_TO_GAME = 17,
         REDIRECT_TO_SERVICE = 18,
         PASS_TO_SERVICE = 19,
+        FIND_THEMES = 20,
+        QUERY_CAREER_STATS = 21,
     }
 
     public enum UserToRankingCommandType : byte
@@ -81,5 +83,12 @@ namespace Bralefen.Protocols
     {
         REDIRECT_FROM_GAME = 16,
         REDIRECT_FROM_SERVICE = 18,
+        USER_PROFILE = 20,
+        USER_STATUS = 21,
+        USER_CREDIT = 22,
+        SERVICE_LIST = 23,
+        THEMES = 24,
+        CAREER_STATS = 25,
+        DAILY_REFILL = 26,
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Bralefen.Common;
 using Bralefen.Types;
 
@@ -26,12 +27,23 @@ namespace Bralefen.User
         DEVELOPMENT,
     }
 
+    /// <summary>
+    /// A page on the portal; its name, in lower case, is the page's path.
+    /// </summary>
     public enum WebPageKind : byte
     {
+        MEMBER_CENTER = 0,
     }
 
     public enum UserDisconnectReason : byte
     {
+        NONE = 0,
+        DISCONNECTED_BY_USER,
+        CONNECT_FAILED,
+        ACCESS_DENIED,
+        TRANSFER_REJECTED,
+        TRANSFER_TIME_OUT,
+        CONNECTION_LOST,
     }
 
     /// <summary>
@@ -56,6 +68,9 @@ namespace Bralefen.User
     /// </summary>
     public interface IUserClientCallbacks
     {
+        void OnFoundThemes(string gameName, List<ThemeInfo> themes);
+        void OnQueryCareerStats(CareerStats careerStats);
+        void OnLaunchWebPage(WebPageKind kind, string url);
     }
 
     public interface IGameClient
