@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading;
+using System.Xml;
 using Bralefen.Serialization;
 using Bralefen.Types;
 using Bralefen.User;
@@ -61,6 +62,29 @@ namespace Bralefen.Tests
                 Thread.Sleep(2);
             }
             return true;
+        }
+
+        /// <summary>Loads WebConfig from an iplist naming the stand-in (the testing host fails at once,
+        /// so the default xml is used).</summary>
+        public static void LoadWebConfig()
+        {
+            lock (s_host)
+            {
+                if (WebConfigDownloadStatus.FIRST_LOAD == WebConfig.instance.status)
+                {
+                    var xml = new XmlDocument();
+                    string endpoint = "<IP>127.0.0.1</IP><Port>" + host.baseServer.port + "</Port>";
+                    xml.LoadXml("<NormeVel><testing><Login>" + endpoint + "</Login><Verify>" + endpoint + "</Verify><Verify2>" + endpoint
+                        + "</Verify2><WebService>" + endpoint + "</WebService></testing></NormeVel>");
+                    WebConfig.instance.defaultXmlFile = xml;
+                    WebConfig.instance.LoadFile(WebEnvironmentProductionType.TESTING);
+                }
+            }
+            DateTime deadline = DateTime.UtcNow.AddSeconds(8);
+            while (!WebConfig.instance.loaded && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(10);
+            }
         }
 
         /// <summary>Records what the user client hands to the game.</summary>

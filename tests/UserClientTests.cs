@@ -1,3 +1,4 @@
+using System;
 using Bralefen.Common;
 using Bralefen.Types;
 using Bralefen.User;
@@ -9,14 +10,150 @@ namespace Bralefen.Tests
 {
     public class UserClientTests
     {
+        /// <summary>Answers every SYSTEM command with the same command.</summary>
+        private class EchoService : IService
+        {
+            public ServiceType type { get { return ServiceType.SYSTEM; } }
+            public void OnCommand(Connection user, Command command) { host.baseServer.SendFromService(user, type, command); }
+        }
+
+        static UserClientTests()
+        {
+            lock (host.sync)
+            {
+                host.baseServer.Register(new EchoService());
+            }
+        }
+
         [Fact]
         public void ConnectsThroughTransferWithCheckKey()
         {
             IUserClient client = UserClientFactory.CreateUserClient(new Callbacks());
             client.Connect(Parameters("alice", "", 7001));
-            Assert.True(client.IsConnecting());
+            Assert.True(client.IsConnecting() && client.IsActive());
             Assert.True(Poll(client, client.IsConnected));
             Assert.Equal(host.baseServer.port, client.connectParameters.ipEndpoint.Port);
+            client.Disconnect();
+        }
+
+        [Fact]
+        public void WrongCheckKeyIsDenied()
+        {
+            IUserClient client = UserClientFactory.CreateUserClient(new Callbacks());
+            client.Connect(Parameters("alice", "", 7999));
+            Assert.True(Poll(client, client.IsDisconnected));
+            Assert.Equal(AccessDenyReason.UNKNOWN_USER, client.accessDenyReason);
+            Assert.Equal(UserDisconnectReason.ACCESS_DENIED, client.disconnectReason);
+        }
+
+        [Fact]
+        public void TransferToUnknownGameIsRejected()
+        {
+            IUserClient client = UserClientFactory.CreateUserClient(new Callbacks());
+            client.SetGameNameAndID("nosuchgame", 1);
+            client.Connect(Parameters("bob", "bobpw"));
+            Assert.True(Poll(client, client.IsDisconnected));
+            Assert.Equal(UserDisconnectReason.TRANSFER_REJECTED, client.disconnectReason);
+        }
+
+        [Fact]
+        public void ConnectsDirectlyToBase()
+        {
+            IUserClient client = UserClientFactory.CreateUserClient(new Callbacks());
+            client.DirectlyConnectToBase = true;
+            client.Connect(Parameters("bob", "bobpw", 0, true));
+            Assert.True(Poll(client, client.IsConnected));
+            client.Disconnect();
+        }
+
+        [Fact]
+        public void UserDataMatchesTheAccount()
+        {
+            IUserClient client = Connect("alice", "alicepw");
+            Assert.True(Poll(client, () => client.money != 0));
+            Assert.Equal("alice", client.userName);
+            Assert.Equal("Alice", client.nickname);
+            Assert.Equal(1001u, client.accountId.id);
+            Assert.Equal(500, client.money);
+            Assert.Equal(3, client.userStatus.vipLevel);
+            Assert.Equal(WebDomainType.GAMETOWER, client.comeFromDomain);
+            Assert.True(client.IsServiceEnabled(ServiceType.SYSTEM));
+            Assert.False(client.IsServiceEnabled(ServiceType.MAX));
+            Assert.Equal(4u, client.GetNetworkQuality());
+            client.Disconnect();
+        }
+
+        [Fact]
+        public void ServiceAnswerReachesItsHandler()
+        {
+            IUserClient client = Connect("bob", "bobpw");
+            Command received = null;
+            IServiceClientForUser service = client.CreateServiceClient(ServiceType.SYSTEM, command => received = command);
+            service.SendCommand(new Command(40, (uint)77));
+            Assert.True(Poll(client, () => received != null));
+            Assert.Equal(40, received.type);
+            Assert.Equal(77u, received.ReadUint32());
+            client.Disconnect();
+        }
+
+        [Fact]
+        public void EveryClientOfTheServiceGetsItAndAThrowReachesTheExceptionHandler()
+        {
+            IUserClient client = Connect("bob", "bobpw");
+            Exception caught = null;
+            client.SetExceptionHandler(e => caught = e);
+            CommandHandler removed = command => throw new Exception("removed");
+            client.CreateServiceClient(ServiceType.SYSTEM, command => throw new InvalidOperationException()).RemoveCommandHandler(removed);
+            client.CreateServiceClient(ServiceType.FINANCE, command => throw new Exception("other service"));
+            int seen = 0;
+            client.CreateServiceClient(ServiceType.SYSTEM, command => seen += (int)command.ReadUint32());
+            ((Bralefen.User.Detail.UserClient)client).SendCommandToService(ServiceType.SYSTEM, new Command(41, (uint)5));
+            Assert.True(Poll(client, () => seen == 5));
+            Assert.IsType<InvalidOperationException>(caught);
+            ((Bralefen.User.Detail.UserClient)client).SendPassCommandToService(ServiceType.SYSTEM, new Command(41, (uint)5));
+            Assert.True(Poll(client, () => seen == 10));
+            Assert.True(client.IsConnected());
+            client.DestroyAllServiceClient();
+            client.Disconnect();
+        }
+
+        [Fact]
+        public void BaseAnswersThemesCareerStatsAndDailyRefill()
+        {
+            var callbacks = new Callbacks();
+            IUserClient client = Connect("alice", "alicepw", callbacks);
+            client.FindThemes("poker");
+            client.QueryCareerStats("poker");
+            Assert.True(Poll(client, () => callbacks.themes != null && callbacks.careerStats != null));
+            Assert.Equal("Poker Hall", Assert.Single(callbacks.themes).themeTitle);
+            Assert.Equal(200u, callbacks.themes[0].maxPlayers);
+            Assert.Equal("wins=7;losses=2", System.Text.Encoding.UTF8.GetString(callbacks.careerStats.data.ToArray()));
+            var refill = new DailyRefillResult();
+            Assert.True(client.TakeDailyRefillResult(ref refill));
+            Assert.Equal(200, refill.refilledAmount);
+            Assert.False(client.TakeDailyRefillResult(ref refill));
+            client.Disconnect();
+        }
+
+        [Fact]
+        public void LaunchWebPageHandsTheUrlToTheGame()
+        {
+            LoadWebConfig();
+            var callbacks = new Callbacks();
+            UserClientFactory.CreateUserClient(callbacks).LaunchWebPage(WebPageKind.MEMBER_CENTER, 5);
+            Assert.Equal("http://www." + WebConfig.instance.domainName + "/member_center?flag=5", callbacks.url);
+        }
+
+        [Fact]
+        public void DisconnectEndsTheSession()
+        {
+            IUserClient client = Connect("bob", "bobpw");
+            client.Disconnect();
+            Assert.True(client.IsDisconnecting());
+            Assert.True(Poll(client, client.IsDisconnected));
+            Assert.Equal(UserDisconnectReason.DISCONNECTED_BY_USER, client.disconnectReason);
+            client.Connect(Parameters("bob", "bobpw"));
+            Assert.True(Poll(client, client.IsConnected));
             client.Disconnect();
         }
     }
