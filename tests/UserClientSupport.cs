@@ -73,9 +73,8 @@ namespace Bralefen.Tests
                 if (WebConfigDownloadStatus.FIRST_LOAD == WebConfig.instance.status)
                 {
                     var xml = new XmlDocument();
-                    string endpoint = "<IP>127.0.0.1</IP><Port>" + host.baseServer.port + "</Port>";
-                    xml.LoadXml("<NormeVel><testing><Login>" + endpoint + "</Login><Verify>" + endpoint + "</Verify><Verify2>" + endpoint
-                        + "</Verify2><WebService>" + endpoint + "</WebService></testing></NormeVel>");
+                    xml.LoadXml("<NormeVel><testing><Login>" + Endpoint("legacyLogin") + "</Login><Verify>" + Endpoint("verify") + "</Verify><Verify2>"
+                        + Endpoint("verify2") + "</Verify2><WebService>" + Endpoint("base") + "</WebService></testing></NormeVel>");
                     WebConfig.instance.defaultXmlFile = xml;
                     WebConfig.instance.LoadFile(WebEnvironmentProductionType.TESTING);
                 }
@@ -85,6 +84,11 @@ namespace Bralefen.Tests
             {
                 Thread.Sleep(10);
             }
+        }
+
+        private static string Endpoint(string server)
+        {
+            return "<IP>127.0.0.1</IP><Port>" + (host.FindServer(server) ?? host.baseServer).port + "</Port>";
         }
 
         /// <summary>Records what the user client hands to the game.</summary>

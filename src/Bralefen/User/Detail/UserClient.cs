@@ -152,6 +152,10 @@ namespace Bralefen.User.Detail
                     {
                         End(UserDisconnectReason.TRANSFER_TIME_OUT, null);
                     }
+                    else if (null != m_login && !m_login.isConnected && !m_login.isTransferComplete)
+                    {
+                        End(UserDisconnectReason.CONNECTION_LOST, null);
+                    }
                     else if (IsOver(m_base))
                     {
                         End(UserDisconnectReason.CONNECT_FAILED, m_base);
