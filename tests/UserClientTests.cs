@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using Bralefen.Common;
 using Bralefen.Types;
 using Bralefen.User;
@@ -37,13 +39,23 @@ namespace Bralefen.Tests
         }
 
         [Fact]
-        public void WrongCheckKeyIsDenied()
+        public void WrongCheckKeyIsDeniedAndNoServerFailsToConnect()
         {
             IUserClient client = UserClientFactory.CreateUserClient(new Callbacks());
             client.Connect(Parameters("alice", "", 7999));
             Assert.True(Poll(client, client.IsDisconnected));
             Assert.Equal(AccessDenyReason.UNKNOWN_USER, client.accessDenyReason);
             Assert.Equal(UserDisconnectReason.ACCESS_DENIED, client.disconnectReason);
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ConnectParameters parameters = Parameters("alice", "alicepw");
+            parameters.ipEndpoint = (IPEndPoint)listener.LocalEndpoint;
+            listener.Stop();
+            client.Connect(parameters);
+            Assert.True(Poll(client, client.IsDisconnected));
+            Assert.Equal(AccessDenyReason.UNDEF, client.accessDenyReason);
+            Assert.Equal(UserDisconnectReason.CONNECT_FAILED, client.disconnectReason);
         }
 
         [Fact]
