@@ -17,5 +17,8 @@ namespace StandIn
         /// <summary>The game the account can resume (legacy login command 30), and its title.</summary>
         public short resumeGameKind;
         public string resumeGameTitle = string.Empty;
+        /// <summary>The user's VIP level and the domain (WebDomainType) the user came from.</summary>
+        public byte vipLevel;
+        public byte domain;
     }
 }
