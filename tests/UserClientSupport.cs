@@ -17,12 +17,8 @@ namespace Bralefen.Tests
     /// </summary>
     public static class UserClientSupport
     {
-        private static readonly Lazy<Host> s_host = new Lazy<Host>(() =>
-        {
-            var host = new Host(Path.Combine(AppContext.BaseDirectory, "data"));
-            host.Start(null);
-            return host;
-        });
+        // The one stand-in of the test process (it also loads WebConfig naming its servers).
+        private static readonly Lazy<Host> s_host = new Lazy<Host>(() => StandInFixture.host);
 
         public static Host host { get { return s_host.Value; } }
 
