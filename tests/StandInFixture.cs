@@ -44,6 +44,7 @@ namespace Bralefen.Tests
             Serializer.stringEncoding = SerializationStringEncoding.BIG5;
             string data = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(data, true);
             foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "data")))
             {
                 File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
