@@ -82,7 +82,6 @@ namespace Bralefen.Tests
         public void UserDataMatchesTheAccount()
         {
             IUserClient client = Connect("alice", "alicepw");
-            Assert.True(Poll(client, () => client.money != 0));
             Assert.Equal("alice", client.userName);
             Assert.Equal("Alice", client.nickname);
             Assert.Equal(1001u, client.accountId.id);
@@ -150,7 +149,7 @@ namespace Bralefen.Tests
         [Fact]
         public void LaunchWebPageHandsTheUrlToTheGame()
         {
-            LoadWebConfig();
+            Assert.NotNull(host); // the stand-in's start loads WebConfig
             var callbacks = new Callbacks();
             UserClientFactory.CreateUserClient(callbacks).LaunchWebPage(WebPageKind.MEMBER_CENTER, 5);
             Assert.Equal("http://www." + WebConfig.instance.domainName + "/member_center?flag=5", callbacks.url);

@@ -112,20 +112,11 @@ namespace StandIn
             return Answer(data, PERMISSION_TYPE.OK);
         }
 
-        /// <summary>Sends the user's profile, status, credit, the services and any refill, then tells
+        /// <summary>Sends the user's status, credit, the services, any refill and the profile, then tells
         /// the login server the transfer is complete.</summary>
         public override void OnReady(Connection connection)
         {
             Account account = connection.account;
-            var profile = new Command((byte)BaseToUserCommandType.USER_PROFILE);
-            profile.WriteString(account.userName, StringType.NARROW);
-            profile.WriteString(account.nickname, StringType.WIDE);
-            profile.WriteObject(new AccountId(account.accountId));
-            profile.WriteUint8((byte)Zodiac.ARIES);
-            profile.WriteUint8((byte)Gender.FEMALE);
-            profile.WriteUint8(account.domain);
-            profile.WriteString(account.userName, StringType.NARROW);
-            connection.Send(profile);
             connection.Send(new Command((byte)BaseToUserCommandType.USER_STATUS, new UserStatus { vipLevel = account.vipLevel }));
             connection.Send(new Command((byte)BaseToUserCommandType.USER_CREDIT, new UserCredit { money = account.money }));
             var services = new List<ServiceInfo>();
@@ -144,6 +135,16 @@ namespace StandIn
             {
                 connection.Send(new Command((byte)BaseToUserCommandType.DAILY_REFILL, refill));
             }
+            // The profile goes last: a user client that knows its nickname has the rest.
+            var profile = new Command((byte)BaseToUserCommandType.USER_PROFILE);
+            profile.WriteString(account.userName, StringType.NARROW);
+            profile.WriteString(account.nickname, StringType.WIDE);
+            profile.WriteObject(new AccountId(account.accountId));
+            profile.WriteUint8((byte)Zodiac.ARIES);
+            profile.WriteUint8((byte)Gender.FEMALE);
+            profile.WriteUint8(account.domain);
+            profile.WriteString(account.userName, StringType.NARROW);
+            connection.Send(profile);
             var login = host.FindServer("login") as LoginServer;
             if (login != null)
             {
