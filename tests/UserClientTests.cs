@@ -113,10 +113,11 @@ namespace Bralefen.Tests
             IUserClient client = Connect("bob", "bobpw");
             Exception caught = null;
             client.SetExceptionHandler(e => caught = e);
-            CommandHandler removed = command => throw new Exception("removed");
-            client.CreateServiceClient(ServiceType.SYSTEM, command => throw new InvalidOperationException()).RemoveCommandHandler(removed);
-            client.CreateServiceClient(ServiceType.FINANCE, command => throw new Exception("other service"));
             int seen = 0;
+            CommandHandler removed = command => seen += 100;
+            client.CreateServiceClient(ServiceType.SYSTEM, removed).RemoveCommandHandler(removed);
+            client.CreateServiceClient(ServiceType.SYSTEM, command => throw new InvalidOperationException());
+            client.CreateServiceClient(ServiceType.FINANCE, command => throw new Exception("other service"));
             client.CreateServiceClient(ServiceType.SYSTEM, command => seen += (int)command.ReadUint32());
             ((Bralefen.User.Detail.UserClient)client).SendCommandToService(ServiceType.SYSTEM, new Command(41, (uint)5));
             Assert.True(Poll(client, () => seen == 5));
