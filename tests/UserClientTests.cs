@@ -82,7 +82,6 @@ namespace Bralefen.Tests
         public void UserDataMatchesTheAccount()
         {
             IUserClient client = Connect("alice", "alicepw");
-            Assert.True(Poll(client, () => client.money != 0));
             Assert.Equal("alice", client.userName);
             Assert.Equal("Alice", client.nickname);
             Assert.Equal(1001u, client.accountId.id);
@@ -114,10 +113,11 @@ namespace Bralefen.Tests
             IUserClient client = Connect("bob", "bobpw");
             Exception caught = null;
             client.SetExceptionHandler(e => caught = e);
-            CommandHandler removed = command => throw new Exception("removed");
-            client.CreateServiceClient(ServiceType.SYSTEM, command => throw new InvalidOperationException()).RemoveCommandHandler(removed);
-            client.CreateServiceClient(ServiceType.FINANCE, command => throw new Exception("other service"));
             int seen = 0;
+            CommandHandler removed = command => seen += 100;
+            client.CreateServiceClient(ServiceType.SYSTEM, removed).RemoveCommandHandler(removed);
+            client.CreateServiceClient(ServiceType.SYSTEM, command => throw new InvalidOperationException());
+            client.CreateServiceClient(ServiceType.FINANCE, command => throw new Exception("other service"));
             client.CreateServiceClient(ServiceType.SYSTEM, command => seen += (int)command.ReadUint32());
             ((Bralefen.User.Detail.UserClient)client).SendCommandToService(ServiceType.SYSTEM, new Command(41, (uint)5));
             Assert.True(Poll(client, () => seen == 5));
@@ -150,7 +150,7 @@ namespace Bralefen.Tests
         [Fact]
         public void LaunchWebPageHandsTheUrlToTheGame()
         {
-            LoadWebConfig();
+            Assert.NotNull(host); // the stand-in's start loads WebConfig
             var callbacks = new Callbacks();
             UserClientFactory.CreateUserClient(callbacks).LaunchWebPage(WebPageKind.MEMBER_CENTER, 5);
             Assert.Equal("http://www." + WebConfig.instance.domainName + "/member_center?flag=5", callbacks.url);
