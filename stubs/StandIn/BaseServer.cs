@@ -23,6 +23,13 @@ namespace StandIn
         void OnCommand(Connection user, Command command);
     }
 
+    /// <summary>A part of a service that is told when a user comes on and when the user's link ends.</summary>
+    public interface IUserNotice
+    {
+        void OnUserReady(Connection user);
+        void OnUserClosed(Connection user);
+    }
+
     /// <summary>A game on the base server; its index is its place in the base's game list.</summary>
     public interface IGame
     {
@@ -81,6 +88,11 @@ namespace StandIn
         public List<IGame> games
         {
             get { return m_games; }
+        }
+
+        public List<IService> services
+        {
+            get { return m_services; }
         }
 
         /// <summary>The connected user of that account, or null.</summary>
@@ -149,6 +161,22 @@ namespace StandIn
             if (login != null)
             {
                 login.CompleteTransfer(account);
+            }
+            foreach (IUserNotice notice in m_services.FindAll(s => s is IUserNotice))
+            {
+                notice.OnUserReady(connection);
+            }
+        }
+
+        public override void OnClosed(Connection connection)
+        {
+            base.OnClosed(connection);
+            if (connection.account != null)
+            {
+                foreach (IUserNotice notice in m_services.FindAll(s => s is IUserNotice))
+                {
+                    notice.OnUserClosed(connection);
+                }
             }
         }
 

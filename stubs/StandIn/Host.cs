@@ -31,6 +31,8 @@ namespace StandIn
             servers.Add(new VerifyServer(this, "verify2"));
             servers.Add(new LegacyLoginServer(this));
             servers.Add(new LoginServer(this));
+            baseServer.Register(new MessageService(this));
+            baseServer.Register(new AdminService(this));
         }
 
         /// <summary>Starts every server on the port its name is given, or on a free one.</summary>

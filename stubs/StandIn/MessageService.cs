@@ -40,7 +40,7 @@ namespace StandIn
         public byte relation;
     }
 
-    public class MessageService : IService
+    public class MessageService : IService, IUserNotice
     {
         private const int PAGE_SIZE = 10;
         private readonly Host m_host;
@@ -107,7 +107,8 @@ namespace StandIn
                     break;
 
                 case (byte)MessageType.GetMailContentREQ:
-                    Mail read = box.Find(m => m.mailIndex == request.ReadObject<IntData>().data);
+                    int readIndex = request.ReadObject<IntData>().data;
+                    Mail read = box.Find(m => m.mailIndex == readIndex);
                     if (read == null)
                     {
                         Result(user, GtMessageServiceToUserCommandType.MAIL_ERROR, MailSucessFailState.GETCONTENT_FAIL);
@@ -117,7 +118,8 @@ namespace StandIn
                     break;
 
                 case (byte)MessageType.UpdateMailREQ:
-                    Mail updated = box.Find(m => m.mailIndex == request.ReadObject<IntData>().data);
+                    int updateIndex = request.ReadObject<IntData>().data;
+                    Mail updated = box.Find(m => m.mailIndex == updateIndex);
                     if (updated != null)
                     {
                         updated.isRead = true;

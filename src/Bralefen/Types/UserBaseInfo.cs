@@ -15,7 +15,7 @@ namespace Bralefen.Types
         {
             userName = string.Empty;
             nickname = string.Empty;
-            accountId = AccountId.INVALID;
+            accountId = new AccountId();
             zodiac =  Zodiac.ARIES;
             gender = Gender.FEMALE;
             domainInfo = new UserDomainInfo();

@@ -45,6 +45,7 @@ namespace Bralefen.User.Detail
         public UserClient(IUserClientCallbacks callbacks)
         {
             m_callbacks = callbacks;
+            m_messageClient = new MessageClient(this);
         }
 
         #region Connect/Disconnect
