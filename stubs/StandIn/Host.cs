@@ -28,6 +28,9 @@ namespace StandIn
             baseServer = new BaseServer(this);
             servers = new List<Server> { baseServer };
             baseServer.Register(new TreasureChestService(this));
+            servers.Add(new VerifyServer(this, "verify"));
+            servers.Add(new VerifyServer(this, "verify2"));
+            servers.Add(new LegacyLoginServer(this));
         }
 
         /// <summary>Starts every server on the port its name is given, or on a free one.</summary>
