@@ -1,6 +1,8 @@
 // Stand-in game servers: the treasure chest part of the FINANCE service (codes 128-159). It keeps
 // each account's chests, keys and grid size from data/chests.json and the market listings across
-// accounts. The server time (QUERY_TIME) is the finance service's.
+// accounts. The server time (QUERY_TIME) is the finance service's. A chest's isExpired is sent as the
+// data file has it (the flag may lag behind endTime, as the client's own expiry sweep allows); the
+// rules judge expiry by endTime.
 using System;
 using System.Collections.Generic;
 using Bralefen;
@@ -79,10 +81,6 @@ namespace StandIn
                     Send(user, new Command(command.type, account.maxGrid));
                     break;
                 case FinanceUserToServiceCommandType.TREASURE_CHEST_REQUEST_CHESTES:
-                    foreach (TreasureChest chest in account.chests)
-                    {
-                        chest.isExpired = IsExpired(chest);
-                    }
                     new SequenceCommandSender<TreasureChest, EmptyType>(c => Send(user, c), command.type).Send(account.chests);
                     break;
                 case FinanceUserToServiceCommandType.TREASURE_CHEST_REQUEST_KEYS:
@@ -131,7 +129,7 @@ namespace StandIn
             bool ok = false;
             TreasureChestPrize prize = null;
             TreasureChest bought = null;
-            Connection sellerUser = null;
+            List<Connection> sellers = new List<Connection>();
             switch (type)
             {
                 case FinanceUserToServiceCommandType.TREASURE_CHEST_DELETE_CHEST:
@@ -185,7 +183,7 @@ namespace StandIn
                         bought.isOnTrading = false;
                         bought.tradeTimes += 1;
                         account.chests.Add(bought);
-                        sellerUser = m_host.baseServer.FindUser(listing.seller);
+                        sellers = Connections(listing.seller);
                     }
                     break;
                 default:
@@ -203,9 +201,9 @@ namespace StandIn
                 ack.WriteObject(bought);
             }
             Send(user, ack);
-            if (sellerUser != null)
+            foreach (Connection seller in sellers)
             {
-                Send(sellerUser, new Command((byte)FinanceServiceToUserCommandType.TREASURE_CHEST_SOLD_NOTIFY, chestIndex));
+                Send(seller, new Command((byte)FinanceServiceToUserCommandType.TREASURE_CHEST_SOLD_NOTIFY, chestIndex));
             }
         }
 
@@ -214,18 +212,27 @@ namespace StandIn
         {
             foreach (ChestListing listing in m_data.listings.ToArray())
             {
-                Connection seller = m_host.baseServer.FindUser(listing.seller);
+                List<Connection> sellers = Connections(listing.seller);
                 TreasureChest chest = ListedChest(listing);
-                if (seller == null || !IsExpired(chest))
+                if (sellers.Count == 0 || !IsExpired(chest))
                 {
                     continue;
                 }
                 m_data.listings.Remove(listing);
                 chest.isOnTrading = false;
                 var expired = new List<ExpiredTradingInfo> { new ExpiredTradingInfo { tradeIndex = listing.tradingIndex, chestIndex = listing.chestIndex } };
-                new SequenceCommandSender<ExpiredTradingInfo, EmptyType>(c => Send(seller, c),
-                    (byte)FinanceServiceToUserCommandType.TREASURE_CHEST_TRADING_EXPIRED_NOTIFY).Send(expired);
+                foreach (Connection seller in sellers)
+                {
+                    new SequenceCommandSender<ExpiredTradingInfo, EmptyType>(c => Send(seller, c),
+                        (byte)FinanceServiceToUserCommandType.TREASURE_CHEST_TRADING_EXPIRED_NOTIFY).Send(expired);
+                }
             }
+        }
+
+        /// <summary>Every open connection of the account (a test process may log one account in twice).</summary>
+        private List<Connection> Connections(uint accountId)
+        {
+            return m_host.baseServer.connections.FindAll(c => c.isOpen && c.account != null && c.account.accountId == accountId);
         }
 
         private TreasureChest ListedChest(ChestListing listing)
