@@ -86,7 +86,7 @@ namespace Bralefen.Tests
             Assert.True(Poll(() => m_found != null));
             Assert.Equal(LegacyLoginServer.CENTRAL_NAME, m_found.centralStatus.name);
             Assert.Equal("127.0.0.1", m_found.centralStatus.ip);
-            Assert.Equal(StandInFixture.Port("base"), m_found.centralStatus.port);
+            Assert.Equal(StandInFixture.Port("login"), m_found.centralStatus.port);
             Assert.Equal("alicepw", m_found.password);
             Assert.Equal(7001u, m_found.checkKey);
             m_found = null;
@@ -107,7 +107,7 @@ namespace Bralefen.Tests
             m_found = null;
             m_model.DirectLoginWithCheckKey(Cp("bob", "", 7002));
             Assert.True(Poll(() => m_found != null));
-            Assert.Equal(StandInFixture.Port("base"), m_found.centralStatus.port);
+            Assert.Equal(StandInFixture.Port("login"), m_found.centralStatus.port);
         }
 
         [Theory]

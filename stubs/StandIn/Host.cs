@@ -31,6 +31,7 @@ namespace StandIn
             servers.Add(new VerifyServer(this, "verify"));
             servers.Add(new VerifyServer(this, "verify2"));
             servers.Add(new LegacyLoginServer(this));
+            servers.Add(new LoginServer(this));
         }
 
         /// <summary>Starts every server on the port its name is given, or on a free one.</summary>
