@@ -85,7 +85,8 @@ namespace Bralefen.Types
         MESSAGE = 2,
         ADMIN = 3,
         FINANCE = 4,
-        MAX = 5,
+        INVENTORY = 5,
+        MAX = 6,
     }
 
     public enum ServiceEventType : byte

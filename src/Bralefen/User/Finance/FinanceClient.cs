@@ -555,7 +555,7 @@ namespace Bralefen.User.Finance
             if (0 < this.m_playerGetData.countIcoin)
             {
                 this.m_playerGetData.playerIcoin = m_userClient.money - this.m_playerGetData.totalIcoin;
-                Command command = new Command((byte)FinanceUserToServiceCommandType.SYNC_REQUEST, this.m_playerGetData.totalIcoin);
+                Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, this.m_playerGetData.totalIcoin);
                 this.m_serviceClient.SendCommand(command);
             }
 
@@ -596,14 +596,14 @@ namespace Bralefen.User.Finance
             if (AutoGetFlag.GOLD == this.m_autoGetMode || AutoGetFlag.ICOIN_AND_GOLD == this.m_autoGetMode)
             {
                 Command command = new Command(
-                    (byte)FinanceUserToServiceCommandType.LISTENER_IS_READY_AUTO_GET,
+                    (byte)FinanceUserToServiceCommandType.LISTENER_READY_MODE,
                     (object)this.m_autoGetMode
                 );
                 this.m_serviceClient.SendCommand(command);
             }
             else
             {
-                Command command = new Command((byte)FinanceUserToServiceCommandType.LISTENER_IS_READY);
+                Command command = new Command((byte)FinanceUserToServiceCommandType.LISTENER_READY);
                 this.m_serviceClient.SendCommand(command);
             }
             this.m_isReady = true;
@@ -805,7 +805,7 @@ namespace Bralefen.User.Finance
                     {
                         // The coin amount is synced to the service before the receipt is shown, in
                         // this mode and in the ICOIN case below.
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.SYNC_REQUEST, (object)itemData.itemAmount);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, (object)itemData.itemAmount);
                         this.m_serviceClient.SendCommand(command);
                         this.SendShowReceiptEventToView(0, 0, 0, 1, (int)itemData.itemAmount, icoinQuantity, 0, this.financeModel.DataMap);
                     }
@@ -814,7 +814,7 @@ namespace Bralefen.User.Finance
                 {
                     if (itemPrize.isMoney)
                     {
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.SYNC_REQUEST, (object)itemData.itemAmount);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, (object)itemData.itemAmount);
                         this.m_serviceClient.SendCommand(command);
                         this.SendShowReceiptEventToView(0, 0, 0, 1, (int)itemData.itemAmount, icoinQuantity, 0, this.financeModel.DataMap);
                     }
@@ -1055,7 +1055,7 @@ namespace Bralefen.User.Finance
 
                         m_sendReqStartTime = DateTime.Now;
                         this.m_enableRecordServerTime = true;
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_SERVER_TIME);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.QUERY_TIME);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1075,7 +1075,7 @@ namespace Bralefen.User.Finance
                         // The stored type is used up by this single request.
                         m_hasNotYetItemType = HasNotGottenPrizeItemType.NO_ITEM; /* sending request until once, and then resetting hasType value */
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_PRIZEITEMS, (object)(byte)hasType);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.QUERY_PRIZES, (object)(byte)hasType);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1107,7 +1107,7 @@ namespace Bralefen.User.Finance
                             request.prizeIdList[i] = selectItems[i];
                         }
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_PRIZEITEM, (object)request);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.REQUEST_GET_PRIZEITEMS, (object)request);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1134,7 +1134,7 @@ namespace Bralefen.User.Finance
 
                         this.RemoveItemCompeleteEvent();
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.REMOVE_PRIZE, (object)request);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.REMOVE_PRIZES, (object)request);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }

@@ -332,9 +332,10 @@ namespace Bralefen.User.Finance
 						{
 							m_addEvent( PageType.OVERDUE, 1 + index / 7 );
 						}
-						// After RemoveAt the next item moves into position i and the loop's ++i
-						// skips it, so it is checked only on a later call.
+						// After RemoveAt the next item moves into position i, so i steps back for
+						// the loop's ++i to check it too.
 						m_removeEvent( PageType.NOT_YET, 1 + i  / 7 );
+						--i;
 					}
 				}
 			}

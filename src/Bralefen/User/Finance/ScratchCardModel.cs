@@ -339,7 +339,7 @@ namespace Bralefen.User.Finance
         {
             // This request has no payload, only the command type.
             Command       command       = new Command(
-                (byte)FinanceUserToServiceCommandType.USER_CLAIM_NEXT_CARD           // command type
+                (byte)UserToFinanceServiceScratchCardCommand.QUERY_NEXT_CARD           // command type
                 );
 
             SendCommand( command );
@@ -352,7 +352,7 @@ namespace Bralefen.User.Finance
             // The agreement is sent as JSON under the short keys "exi" and "em".
             Serializer.JSerialize( stream, agreement );
             Command       command       = new Command(
-                (byte)FinanceUserToServiceCommandType.USER_CLAIM_NEXT_PRIZE,   // command type
+                (byte)UserToFinanceServiceScratchCardCommand.CLAIM_NEXT_PRIZE,   // command type
                 stream.ToArray( )
                 );
 
@@ -363,7 +363,7 @@ namespace Bralefen.User.Finance
         {
             // Like the next-card request, this sends only the command type.
             Command command = new Command(
-                (byte)FinanceUserToServiceCommandType.USER_CLAIM_ALL_PRIZE          // command type
+                (byte)UserToFinanceServiceScratchCardCommand.CLAIM_ALL_PRIZE          // command type
                 );
 
             SendCommand( command );
@@ -377,7 +377,7 @@ namespace Bralefen.User.Finance
             // type.
             Serializer.JSerialize( stream, agreement );
             Command       command       = new Command(
-                (byte)FinanceUserToServiceCommandType.USER_AGREE_CLAIM_WEB_PRIZE,   // command type
+                (byte)UserToFinanceServiceScratchCardCommand.AGREE_WEB_PRIZE,   // command type
                 stream.ToArray()
                 );
 
@@ -403,14 +403,10 @@ namespace Bralefen.User.Finance
             // without logging.
             switch ((FinanceServiceToUserCommandType)( cmd.type ))
             {
-                case FinanceServiceToUserCommandType.CLAIM_NEXT_CARD:
-                case FinanceServiceToUserCommandType.AGREE_SO_CLAIM_WEB_PRIZE:
-                case FinanceServiceToUserCommandType.CLAIM_NEXT_PRIZE:
-                case FinanceServiceToUserCommandType.CLAIM_ALL_PRIZE:
-                case FinanceServiceToUserCommandType.DEMAND_WEB_PRIZE:
-                case FinanceServiceToUserCommandType.GET_CURRENT_CARD:
-                case FinanceServiceToUserCommandType.PERMIT_CLAIM_NEXT:
-                case FinanceServiceToUserCommandType.PERMIT_CLAIM_ALL:
+                case (FinanceServiceToUserCommandType)FinanceServiceToUserScratchCardCommand.REPLY_NEXT_CARD:
+                case (FinanceServiceToUserCommandType)FinanceServiceToUserScratchCardCommand.DEMAND_WEB_PRIZE:
+                case (FinanceServiceToUserCommandType)FinanceServiceToUserScratchCardCommand.PERMIT_CLAIM_NEXT:
+                case (FinanceServiceToUserCommandType)FinanceServiceToUserScratchCardCommand.PERMIT_CLAIM_ALL:
                 case FinanceServiceToUserCommandType.COMMON_PROMOTION_REPLY:
                     ProcessCommand( cmd );
                     break;
