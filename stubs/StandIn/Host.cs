@@ -27,6 +27,9 @@ namespace StandIn
             accounts = LoadData<List<Account>>("accounts.json");
             baseServer = new BaseServer(this);
             servers = new List<Server> { baseServer };
+            finance = new FinanceService(this);
+            baseServer.Register(finance);
+            baseServer.Register(new InventoryService(this));
         }
 
         /// <summary>Starts every server on the port its name is given, or on a free one.</summary>
@@ -55,6 +58,7 @@ namespace StandIn
         public string dataDirectory { get; private set; }
         public List<Account> accounts { get; private set; }
         public BaseServer baseServer { get; private set; }
+        public FinanceService finance { get; private set; }
         public List<Server> servers { get; private set; }
 
         public T LoadData<T>(string fileName)

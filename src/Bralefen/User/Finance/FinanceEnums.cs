@@ -52,6 +52,7 @@ namespace Bralefen.User.Finance
     public enum ExchangeRequestResultType : byte
     {
         SUCCESS = 1,
+        ERROR = 2,
     }
 
     public enum SendRequestType : byte
