@@ -161,10 +161,11 @@ namespace StandIn
             return true;
         }
 
-        /// <summary>Adds to the account's money.</summary>
+        /// <summary>Adds to the account's money, and the base tells the user the new credit.</summary>
         public void Credit(Connection user, int amount)
         {
             user.account.money += amount;
+            user.Send(new Command((byte)BaseToUserCommandType.USER_CREDIT, new UserCredit { money = user.account.money }));
         }
 
         private void Claim(Connection user, FinanceAccount data, ReqPrizeIds request)

@@ -27,8 +27,13 @@ namespace StandIn
             accounts = LoadData<List<Account>>("accounts.json");
             baseServer = new BaseServer(this);
             servers = new List<Server> { baseServer };
+            servers.Add(new VerifyServer(this, "verify"));
+            servers.Add(new VerifyServer(this, "verify2"));
+            servers.Add(new LegacyLoginServer(this));
+            servers.Add(new LoginServer(this));
             finance = new FinanceService(this);
             baseServer.Register(finance);
+            baseServer.Register(new ScratchCardService(finance));
             baseServer.Register(new InventoryService(this));
         }
 
