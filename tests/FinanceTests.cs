@@ -206,5 +206,24 @@ namespace Bralefen.Tests
             Assert.Equal(0u, all.rest.totalCards);
             Assert.Equal(new[] { PrizeCode.PRIZE_CODE_GOLD, PrizeCode.PRIZE_CODE_ICOIN }, all.prizeList.ConvertAll(c => c.code).ToArray());
         }
+
+        [Fact]
+        public void EmptyPromotionReplyRaisesNoCard()
+        {
+            Connect(new FinanceAccount());
+            var model = new ScratchCardModel();
+            model.Start(m_user, new UserClientKey(7));
+            int cards = 0;
+            ScratchCardClaimNextPermission permit = null;
+            model.OnReceiveNextScratchCard += c => ++cards;
+            model.OnClaimNextPermission += p => permit = p;
+
+            // The promotion reply (a default card) comes before the permit on the same link.
+            model.QueryPromotionInfo();
+            model.ClaimNextPrize(new ScratchCardWebPrizeAgreement());
+            Assert.True(Frames(() => permit != null));
+            Assert.Equal((int)ScratchCardPermissionType.QUERY_NO_CARD, permit.result);
+            Assert.Equal(0, cards);
+        }
     }
 }
