@@ -67,7 +67,7 @@ namespace Bralefen
 			{
 				// Reads into locals and assigns only at the end, so a failed read leaves the
 				// previous key, flag and item unchanged.
-				Key newKey = default(Key);
+				Key newKey = new Key();
 				bool newErase = false;
 				Item newItem = new Item();
 				Serializer.Deserialize(sr, ref newKey);

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using Bralefen.Common;
 using Bralefen.Protocols;
+using Bralefen.Serialization;
 using Bralefen.Types;
 using LanvaNix.Network;
 using LanvaNix.Protocols;
@@ -100,6 +101,10 @@ namespace StandIn
                     {
                         m_games[(int)index].OnCommand(connection, inner);
                     }
+                    break;
+                case UserToBaseCommandType.QUERY_GAME_INDEX:
+                    string name = command.ReadString(StringType.NARROW);
+                    connection.Send(new Command((byte)BaseToUserCommandType.GAME_INDEX, (uint)m_games.FindIndex(g => g.name == name)));
                     break;
             }
         }

@@ -27,6 +27,7 @@ namespace StandIn
             accounts = LoadData<List<Account>>("accounts.json");
             baseServer = new BaseServer(this);
             servers = new List<Server> { baseServer };
+            baseServer.Register(new RankingGame(this));
         }
 
         /// <summary>Starts every server on the port its name is given, or on a free one.</summary>

@@ -17,6 +17,8 @@ namespace Bralefen.Protocols
         PASS_TO_GAME = 17,
         REDIRECT_TO_SERVICE = 18,
         PASS_TO_SERVICE = 19,
+        /// <summary>The game's name (narrow); the base answers GAME_INDEX.</summary>
+        QUERY_GAME_INDEX = 30,
     }
 
     public enum UserToRankingCommandType : byte
@@ -81,5 +83,7 @@ namespace Bralefen.Protocols
     {
         REDIRECT_FROM_GAME = 16,
         REDIRECT_FROM_SERVICE = 18,
+        /// <summary>u32 index of the game named in QUERY_GAME_INDEX, uint.MaxValue if none.</summary>
+        GAME_INDEX = 30,
     }
 }

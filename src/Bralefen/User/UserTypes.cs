@@ -49,6 +49,7 @@ namespace Bralefen.User
     /// </summary>
     public interface IGameClientCallbacks
     {
+        void OnCommand(Command command);
     }
 
     /// <summary>
@@ -61,6 +62,11 @@ namespace Bralefen.User
     public interface IGameClient
     {
         void SendCommand(Command command);
+        /// <summary>
+        /// The base server's index of the game; uint.MaxValue until the base has given it.
+        /// </summary>
+        uint gameIndex { get; }
+        Bralefen.User.Chatroom.ChatroomModel chatroomModel { get; }
     }
 }
 
