@@ -28,6 +28,10 @@ namespace StandIn
             baseServer = new BaseServer(this);
             servers = new List<Server> { baseServer };
             baseServer.Register(new RankingGame(this));
+            servers.Add(new VerifyServer(this, "verify"));
+            servers.Add(new VerifyServer(this, "verify2"));
+            servers.Add(new LegacyLoginServer(this));
+            servers.Add(new LoginServer(this));
         }
 
         /// <summary>Starts every server on the port its name is given, or on a free one.</summary>

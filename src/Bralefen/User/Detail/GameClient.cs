@@ -27,9 +27,16 @@ namespace Bralefen.User.Detail
         public uint gameIndex { get; private set; }
         public ChatroomModel chatroomModel { get { return m_chatroomModel; } }
 
+        /// <summary>
+        /// Dropped once the base link is down, as the user client's sends are (an observer's
+        /// finalizer may still unlink then).
+        /// </summary>
         public void SendCommand(Command command)
         {
-            m_baseTransceiver.SendCommandToGame(gameIndex, command);
+            if (m_baseTransceiver.isConnected)
+            {
+                m_baseTransceiver.SendCommandToGame(gameIndex, command);
+            }
         }
 
         /// <summary>
