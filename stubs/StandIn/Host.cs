@@ -27,6 +27,7 @@ namespace StandIn
             accounts = LoadData<List<Account>>("accounts.json");
             baseServer = new BaseServer(this);
             servers = new List<Server> { baseServer };
+            baseServer.Register(new RankingGame(this));
             servers.Add(new VerifyServer(this, "verify"));
             servers.Add(new VerifyServer(this, "verify2"));
             servers.Add(new LegacyLoginServer(this));

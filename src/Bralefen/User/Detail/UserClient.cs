@@ -35,6 +35,7 @@ namespace Bralefen.User.Detail
         private string m_gameName = string.Empty;
         private ExceptionHandler m_exceptionHandler;
         private readonly List<ServiceClientForUser> m_serviceClients = new List<ServiceClientForUser>();
+        private readonly List<GameClient> m_gameClients = new List<GameClient>();
         private List<ServiceInfo> m_services = new List<ServiceInfo>();
         private UserProfile m_profile = new UserProfile();
         private UserStatus m_status = new UserStatus();
@@ -270,6 +271,13 @@ namespace Bralefen.User.Detail
                     RedirectContent redirect = RedirectCommand.InputRedirectCommand(command.contentData);
                     OnServiceCommand((ServiceType)redirect.someIndex, redirect.packageCommand);
                     break;
+                case BaseToUserCommandType.GAME_INDEX:
+                case BaseToUserCommandType.REDIRECT_FROM_GAME:
+                    foreach (GameClient gameClient in m_gameClients.ToArray())
+                    {
+                        gameClient.OnBaseCommand(command);
+                    }
+                    break;
                 case BaseToUserCommandType.USER_PROFILE:
                     m_profile = command.ReadObject<UserProfile>();
                     break;
@@ -355,7 +363,9 @@ namespace Bralefen.User.Detail
 
         public IGameClient CreateGameClient(IGameClientCallbacks callbacks)
         {
-            throw new NotSupportedException();
+            var gameClient = new GameClient(m_base, string.IsNullOrEmpty(m_gameName) ? m_cp.initialGameName : m_gameName, callbacks);
+            m_gameClients.Add(gameClient);
+            return gameClient;
         }
 
         #endregion Commands
