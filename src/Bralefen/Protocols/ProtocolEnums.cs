@@ -19,6 +19,8 @@ namespace Bralefen.Protocols
         PASS_TO_SERVICE = 19,
         FIND_THEMES = 20,
         QUERY_CAREER_STATS = 21,
+        /// <summary>The game's name (narrow); the base answers GAME_INDEX.</summary>
+        QUERY_GAME_INDEX = 30,
     }
 
     public enum UserToRankingCommandType : byte
@@ -90,5 +92,7 @@ namespace Bralefen.Protocols
         THEMES = 24,
         CAREER_STATS = 25,
         DAILY_REFILL = 26,
+        /// <summary>u32 index of the game named in QUERY_GAME_INDEX, uint.MaxValue if none.</summary>
+        GAME_INDEX = 30,
     }
 }
