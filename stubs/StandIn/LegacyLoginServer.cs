@@ -18,21 +18,9 @@ namespace StandIn
         {
         }
 
-        /// <summary>
-        /// A password login needs the account's password; one with an empty password needs its
-        /// check key. The reply hands the client the account's check key.
-        /// </summary>
         public override LoginPermissionData OnLogin(Connection connection, LoginPermissionData data)
         {
-            Account account = host.FindAccount(data.userName);
-            if (account == null || (data.password.Length > 0 ? account.password != data.password : account.checkKey != data.checkkey))
-            {
-                return Answer(data, PERMISSION_TYPE.UNKNOWN_USER);
-            }
-            connection.account = account;
-            LoginPermissionData reply = Answer(data, PERMISSION_TYPE.OK);
-            reply.checkkey = account.checkKey;
-            return reply;
+            return AnswerAccount(connection, data);
         }
 
         public override void OnReady(Connection connection)

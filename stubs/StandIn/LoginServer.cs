@@ -17,19 +17,9 @@ namespace StandIn
         {
         }
 
-        /// <summary>A login carries the password, or else the account's check key; the reply
-        /// carries the check key the base server takes.</summary>
         public override LoginPermissionData OnLogin(Connection connection, LoginPermissionData data)
         {
-            Account account = host.FindAccount(data.userName);
-            if (account == null || (data.password.Length > 0 ? account.password != data.password : account.checkKey != data.checkkey))
-            {
-                return Answer(data, PERMISSION_TYPE.UNKNOWN_USER);
-            }
-            connection.account = account;
-            LoginPermissionData reply = Answer(data, PERMISSION_TYPE.OK);
-            reply.checkkey = account.checkKey;
-            return reply;
+            return AnswerAccount(connection, data);
         }
 
         /// <summary>A transfer to a game the base does not have is rejected.</summary>

@@ -81,6 +81,23 @@ namespace StandIn
             connections.Remove(connection);
         }
 
+        /// <summary>
+        /// A login carries the account's password, or with an empty password its check key; the
+        /// reply hands the client the account's check key.
+        /// </summary>
+        protected LoginPermissionData AnswerAccount(Connection connection, LoginPermissionData data)
+        {
+            Account account = host.FindAccount(data.userName);
+            if (account == null || (data.password.Length > 0 ? account.password != data.password : account.checkKey != data.checkkey))
+            {
+                return Answer(data, PERMISSION_TYPE.UNKNOWN_USER);
+            }
+            connection.account = account;
+            LoginPermissionData reply = Answer(data, PERMISSION_TYPE.OK);
+            reply.checkkey = account.checkKey;
+            return reply;
+        }
+
         /// <summary>The client's own data echoed with the given permission.</summary>
         protected static LoginPermissionData Answer(LoginPermissionData data, PERMISSION_TYPE permission)
         {
