@@ -201,6 +201,10 @@ namespace StandIn
                         m_games[(int)index].OnCommand(connection, inner);
                     }
                     break;
+                case UserToBaseCommandType.QUERY_GAME_INDEX:
+                    string name = command.ReadString(StringType.NARROW);
+                    connection.Send(new Command((byte)BaseToUserCommandType.GAME_INDEX, (uint)m_games.FindIndex(g => g.name == name)));
+                    break;
                 case UserToBaseCommandType.FIND_THEMES:
                     string game = command.ReadString(StringType.NARROW);
                     List<Theme> themes;

@@ -27,10 +27,16 @@ namespace StandIn
             accounts = LoadData<List<Account>>("accounts.json");
             baseServer = new BaseServer(this);
             servers = new List<Server> { baseServer };
+            baseServer.Register(new TreasureChestService(this));
+            baseServer.Register(new RankingGame(this));
             servers.Add(new VerifyServer(this, "verify"));
             servers.Add(new VerifyServer(this, "verify2"));
             servers.Add(new LegacyLoginServer(this));
             servers.Add(new LoginServer(this));
+            finance = new FinanceService(this);
+            baseServer.Register(finance);
+            baseServer.Register(new ScratchCardService(finance));
+            baseServer.Register(new InventoryService(this));
             baseServer.Register(new MessageService(this));
             baseServer.Register(new AdminService(this));
         }
@@ -61,6 +67,7 @@ namespace StandIn
         public string dataDirectory { get; private set; }
         public List<Account> accounts { get; private set; }
         public BaseServer baseServer { get; private set; }
+        public FinanceService finance { get; private set; }
         public List<Server> servers { get; private set; }
 
         public T LoadData<T>(string fileName)
