@@ -118,7 +118,7 @@ namespace Bralefen.User.Message
 
         public void SendCommand(Command command)
         {
-            // Every outgoing command is nested inside MESSAGE_TO_SERVICE_COMMAND before it goes to
+            // Every outgoing command is nested inside ICALLCALL_COMMAND before it goes to
             // the message service.
             var newCommand = new Command((byte)MessageUserToServiceCommandType.ICALLCALL_COMMAND, command);
 
