@@ -313,7 +313,7 @@ namespace Bralefen.User.Detail
         /// </summary>
         private void OnServiceCommand(ServiceType serviceType, Command command)
         {
-            if ((ServiceType.MESSAGE == serviceType || ServiceType.ADMIN == serviceType) && null != m_messageClient)
+            if (ServiceType.MESSAGE == serviceType || ServiceType.ADMIN == serviceType)
             {
                 m_messageClient.OnServiceCommand(serviceType, command);
             }

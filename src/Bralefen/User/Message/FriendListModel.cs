@@ -16,14 +16,12 @@ namespace Bralefen.User.Message
         public event FriendListChanged OnFriendListChangedEvent = () => { };
 
         private IUserClientSealed m_userClient;
-        private CommandHandler m_sendCommand;
         private List<FriendData_IG> m_friends = new List<FriendData_IG>();
         private List<string> m_strangers = new List<string>();
 
         public FriendListModel(IUserClientSealed userClient, CommandHandler sendCommand)
         {
             m_userClient = userClient;
-            m_sendCommand = sendCommand;
         }
 
         public List<FriendData_IG> friends
