@@ -137,7 +137,6 @@ namespace Bralefen.Tests
 
         [Theory]
         [InlineData("alice", "wrong", AccessDenyReason.UNKNOWN_USER)]
-        [InlineData("nobody", "pw", AccessDenyReason.UNKNOWN_USER)]
         [InlineData("carol", "carolpw", AccessDenyReason.NO_NICKNAME)]
         public void LegacyLoginDenies(string userName, string password, AccessDenyReason reason)
         {

@@ -39,16 +39,13 @@ namespace StandIn
 
         public void Send(Command command)
         {
-            byte[] content = new byte[command.contentLength];
-            for (int i = 0; i < content.Length; ++i)
+            Command encrypted = command.Clone();
+            for (int i = 0; i < encrypted.contentLength; ++i)
             {
-                content[i] = (byte)((0xff - command.contentData[i] + command.type) % 0x100);
+                encrypted.contentData[i] = (byte)((0xff - encrypted.contentData[i] + encrypted.type) % 0x100);
             }
             var frame = new MemoryStream();
-            var writer = new BinaryWriter(frame);
-            writer.Write(command.type);
-            writer.Write((ushort)content.Length);
-            writer.Write(content);
+            Serializer.Serialize(frame, encrypted);
             lock (m_sendLock)
             {
                 try

@@ -51,14 +51,6 @@ namespace StandIn
             }
         }
 
-        public void Stop()
-        {
-            foreach (Server server in servers)
-            {
-                server.Stop();
-            }
-        }
-
         public Server FindServer(string name)
         {
             return servers.Find(server => server.name == name);
