@@ -1,10 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using Bralefen.Common;
+using Bralefen.Protocols;
 using Bralefen.Types;
 using Bralefen.User;
-using StandIn;
 using Xunit;
 using static Bralefen.Tests.UserClientSupport;
 
@@ -12,19 +13,12 @@ namespace Bralefen.Tests
 {
     public class UserClientTests
     {
-        /// <summary>Answers every SYSTEM command with the same command.</summary>
-        private class EchoService : IService
+        /// <summary>The stand-in INVENTORY service's request for the name of vitem 26.</summary>
+        private static Command VitemRequest()
         {
-            public ServiceType type { get { return ServiceType.SYSTEM; } }
-            public void OnCommand(Connection user, Command command) { host.baseServer.SendFromService(user, type, command); }
-        }
-
-        static UserClientTests()
-        {
-            lock (host.sync)
-            {
-                host.baseServer.Register(new EchoService());
-            }
+            var request = new Command((byte)InventoryUserToServiceCommandType.VITEM_ATTRIBUTE);
+            request.WriteVector(new List<uint> { 26 });
+            return request;
         }
 
         [Fact]
@@ -73,7 +67,7 @@ namespace Bralefen.Tests
         {
             IUserClient client = UserClientFactory.CreateUserClient(new Callbacks());
             client.DirectlyConnectToBase = true;
-            client.Connect(Parameters("bob", "bobpw", 0, true));
+            client.Connect(Parameters("bob", "", 7002, true));
             Assert.True(Poll(client, client.IsConnected));
             client.Disconnect();
         }
@@ -88,7 +82,7 @@ namespace Bralefen.Tests
             Assert.Equal(500, client.money);
             Assert.Equal(3, client.userStatus.vipLevel);
             Assert.Equal(WebDomainType.GAMETOWER, client.comeFromDomain);
-            Assert.True(client.IsServiceEnabled(ServiceType.SYSTEM));
+            Assert.True(client.IsServiceEnabled(ServiceType.INVENTORY));
             Assert.False(client.IsServiceEnabled(ServiceType.MAX));
             Assert.Equal(4u, client.GetNetworkQuality());
             client.Disconnect();
@@ -99,11 +93,10 @@ namespace Bralefen.Tests
         {
             IUserClient client = Connect("bob", "bobpw");
             Command received = null;
-            IServiceClientForUser service = client.CreateServiceClient(ServiceType.SYSTEM, command => received = command);
-            service.SendCommand(new Command(40, (uint)77));
+            IServiceClientForUser service = client.CreateServiceClient(ServiceType.INVENTORY, command => received = command);
+            service.SendCommand(VitemRequest());
             Assert.True(Poll(client, () => received != null));
-            Assert.Equal(40, received.type);
-            Assert.Equal(77u, received.ReadUint32());
+            Assert.Equal((byte)InventoryServiceToUserCommandType.VITEM_ATTRIBUTE, received.type);
             client.Disconnect();
         }
 
@@ -115,15 +108,15 @@ namespace Bralefen.Tests
             client.SetExceptionHandler(e => caught = e);
             int seen = 0;
             CommandHandler removed = command => seen += 100;
-            client.CreateServiceClient(ServiceType.SYSTEM, removed).RemoveCommandHandler(removed);
-            client.CreateServiceClient(ServiceType.SYSTEM, command => throw new InvalidOperationException());
+            client.CreateServiceClient(ServiceType.INVENTORY, removed).RemoveCommandHandler(removed);
+            client.CreateServiceClient(ServiceType.INVENTORY, command => throw new InvalidOperationException());
             client.CreateServiceClient(ServiceType.FINANCE, command => throw new Exception("other service"));
-            client.CreateServiceClient(ServiceType.SYSTEM, command => seen += (int)command.ReadUint32());
-            ((Bralefen.User.Detail.UserClient)client).SendCommandToService(ServiceType.SYSTEM, new Command(41, (uint)5));
-            Assert.True(Poll(client, () => seen == 5));
+            client.CreateServiceClient(ServiceType.INVENTORY, command => seen++);
+            ((Bralefen.User.Detail.UserClient)client).SendCommandToService(ServiceType.INVENTORY, VitemRequest());
+            Assert.True(Poll(client, () => seen == 1));
             Assert.IsType<InvalidOperationException>(caught);
-            ((Bralefen.User.Detail.UserClient)client).SendPassCommandToService(ServiceType.SYSTEM, new Command(41, (uint)5));
-            Assert.True(Poll(client, () => seen == 10));
+            ((Bralefen.User.Detail.UserClient)client).SendPassCommandToService(ServiceType.INVENTORY, VitemRequest());
+            Assert.True(Poll(client, () => seen == 2));
             Assert.True(client.IsConnected());
             client.DestroyAllServiceClient();
             client.Disconnect();

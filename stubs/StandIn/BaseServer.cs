@@ -116,7 +116,7 @@ namespace StandIn
         public override LoginPermissionData OnLogin(Connection connection, LoginPermissionData data)
         {
             Account account = host.FindAccount(data.userName);
-            if (account == null || (account.password != data.password && account.checkKey != data.checkkey))
+            if (account == null || account.checkKey != data.checkkey)
             {
                 return Answer(data, PERMISSION_TYPE.UNKNOWN_USER);
             }

@@ -309,7 +309,7 @@ namespace Bralefen.User.Detail
 
         /// <summary>
         /// Every client of the service gets every command of it; a handler that throws reaches the
-        /// exception handler and the link stays up.
+        /// exception handler, if one is set, and the link stays up.
         /// </summary>
         private void OnServiceCommand(ServiceType serviceType, Command command)
         {
@@ -328,13 +328,8 @@ namespace Bralefen.User.Detail
                     command.ResetContentPosition();
                     serviceClient.handler(command);
                 }
-                catch (Exception e)
+                catch (Exception e) when (null != m_exceptionHandler)
                 {
-                    if (null == m_exceptionHandler)
-                    {
-                        Tracer.WriteError(string.Format("Service command {0} failed: {1}", command.type, e));
-                        continue;
-                    }
                     m_exceptionHandler(e);
                 }
             }
