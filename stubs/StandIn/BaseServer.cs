@@ -8,6 +8,7 @@ using Bralefen.Serialization;
 using Bralefen.Common;
 using Bralefen.Protocols;
 using Bralefen.Types;
+using Bralefen.User.Transceiver;
 using LanvaNix.Network;
 using LanvaNix.Protocols;
 
@@ -85,11 +86,6 @@ namespace StandIn
             m_games.Add(game);
         }
 
-        public List<IGame> games
-        {
-            get { return m_games; }
-        }
-
         public List<IService> services
         {
             get { return m_services; }
@@ -104,13 +100,13 @@ namespace StandIn
         /// <summary>Sends a service's command to a user, wrapped as the base server wraps it.</summary>
         public void SendFromService(Connection user, ServiceType type, Command command)
         {
-            user.Send(Wrap((byte)BaseToUserCommandType.REDIRECT_FROM_SERVICE, (uint)type, command));
+            user.Send(RedirectCommand.OutputRedirectCommand((byte)BaseToUserCommandType.REDIRECT_FROM_SERVICE, (uint)type, command));
         }
 
         /// <summary>Sends a game's command to a user, wrapped with the game's index.</summary>
         public void SendFromGame(Connection user, IGame game, Command command)
         {
-            user.Send(Wrap((byte)BaseToUserCommandType.REDIRECT_FROM_GAME, (uint)m_games.IndexOf(game), command));
+            user.Send(RedirectCommand.OutputRedirectCommand((byte)BaseToUserCommandType.REDIRECT_FROM_GAME, (uint)m_games.IndexOf(game), command));
         }
 
         public override LoginPermissionData OnLogin(Connection connection, LoginPermissionData data)
@@ -242,20 +238,11 @@ namespace StandIn
             }
         }
 
-        /// <summary>The RedirectContent layout: u32 index, then the inner command.</summary>
-        public static Command Wrap(byte type, uint index, Command inner)
-        {
-            var command = new Command(type);
-            command.WriteUint32(index);
-            command.WriteObject(inner);
-            return command;
-        }
-
         public static uint Unwrap(Command command, out Command inner)
         {
-            uint index = command.ReadUint32();
-            inner = command.ReadObject<Command>();
-            return index;
+            RedirectContent content = RedirectCommand.InputRedirectCommand(command.contentData);
+            inner = content.packageCommand;
+            return content.someIndex;
         }
     }
 }
