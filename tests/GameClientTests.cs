@@ -53,6 +53,17 @@ namespace Bralefen.Tests
             Assert.True(Poll(client, () => game.others.Count == 1));
             Assert.Equal(77, game.others[0].type);
             Assert.Equal(1234u, game.others[0].ReadUint32());
+
+            // A new session's game client; the last session's hands the game nothing more.
+            client.Disconnect();
+            Assert.True(Poll(client, client.IsDisconnected));
+            client.Connect(Parameters("alice", "alicepw"));
+            Assert.True(Poll(client, client.IsConnected));
+            gameClient = client.CreateGameClient(game);
+            Assert.True(Poll(client, () => uint.MaxValue != gameClient.gameIndex));
+            gameClient.SendCommand(new Command(78, 1u));
+            Assert.True(Poll(client, () => game.others.Count >= 2));
+            Assert.Equal(2, game.others.Count);
             client.Disconnect();
         }
 

@@ -60,6 +60,8 @@ namespace Bralefen.User.Detail
             m_cp = new ConnectParameters(parameters);
             m_login = null;
             m_base = null;
+            // Game clients send through the base link they were made on.
+            m_gameClients.Clear();
             if (DirectlyConnectToBase)
             {
                 ConnectBase(m_cp);
