@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using Bralefen.User;
 using Bralefen.User.TreasureChest;
 using Xunit;
@@ -68,11 +67,7 @@ namespace Bralefen.Tests
         /// <summary>Runs every client's MainProcess until done holds (5 s at most).</summary>
         private void Pump(Func<bool> done)
         {
-            for (DateTime end = DateTime.UtcNow.AddSeconds(5); !done() && DateTime.UtcNow < end; Thread.Sleep(2))
-            {
-                m_clients.ForEach(c => c.MainProcess());
-            }
-            Assert.True(done());
+            Assert.True(StandInFixture.Poll(done, () => m_clients.ForEach(c => c.MainProcess())));
         }
 
         private static string Area(TreasureChestModel model, uint index)

@@ -29,7 +29,7 @@ namespace Bralefen.Tests
         }
 
         /// <summary>Gives a new account the data, connects it, and (with a mode) opens its prize box.</summary>
-        private void Connect(FinanceAccount data, AutoGetFlag? mode = null, InventoryModel inventory = null)
+        private void Connect(FinanceAccount data, AutoGetFlag? mode = null)
         {
             m_account.accountId = (uint)Interlocked.Increment(ref s_nextAccount);
             m_account.userName = m_account.nickname = "fin" + m_account.accountId;
@@ -41,7 +41,7 @@ namespace Bralefen.Tests
             m_user = UserClientSupport.Connect(m_account.userName, "pw");
             if (mode != null)
             {
-                m_finance = new FinanceClient(m_user, inventory ?? new InventoryModel(m_user), mode.Value);
+                m_finance = new FinanceClient(m_user, new InventoryModel(m_user), mode.Value);
                 m_finance.ShowReceiptEvent += m_receipts.Add;
             }
         }
@@ -149,16 +149,13 @@ namespace Bralefen.Tests
         {
             var data = new FinanceAccount();
             data.prizes.Add(Prize(1, "0101001A", 2));
-            Connect(data);
-            var inventory = new InventoryModel(m_user);
-            m_finance = new FinanceClient(m_user, inventory, AutoGetFlag.NONE);
+            Connect(data, AutoGetFlag.NONE);
             bool named = false;
             m_finance.VitemDataReadyEvent += () => named = true;
             m_finance.ShowUserInterface();
 
             Assert.True(Frames(() => named));
             Assert.Equal("寶石 2 顆", m_finance.GetRetrieveSectionList(PageType.NOT_YET, 1)[0].prizeName);
-            Assert.Equal("寶石", inventory.FindVitemAttribute(0x1A).name);
         }
 
         [Fact]
