@@ -49,6 +49,13 @@ namespace Bralefen.Tests
             var mail = RoundTrip(new GtMailInfo { toUser = new UserName("小明", new AccountId(42)), mailIndex = 8, senderName = "系統", title = "禮物", content = body, size = Big5Converter.ToBig5(body).Length });
             Assert.Equal(new object[] { "小明", 42u, 8, "系統", "禮物", body },
                 new object[] { mail.toUser.nickname, mail.toUser.accountId.id, mail.mailIndex, mail.senderName, mail.title, mail.content });
+
+            var command = new Command(1);
+            command.WriteString("麻將大師", StringType.NARROW);
+            command.WriteUint32(271828);
+            var copy = new Command();
+            copy.Deserialize(new System.IO.MemoryStream(Serialize(command)));
+            Assert.Equal(new object[] { "麻將大師", 271828u }, new object[] { copy.ReadString(StringType.NARROW), copy.ReadUint32() });
         }
 
         [Fact]

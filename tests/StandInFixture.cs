@@ -54,7 +54,8 @@ namespace Bralefen.Tests
 
             var xml = new XmlDocument();
             xml.LoadXml(string.Format(
-                "<NormeVel><testing><Login><IP>127.0.0.1</IP><Port>{0}</Port></Login>" +
+                "<NormeVel><production><Login><IOSTestIP>127.0.0.8</IOSTestIP></Login></production>" +
+                "<testing><Login><IP>127.0.0.1</IP><Port>{0}</Port><IOSTestIP>127.0.0.9</IOSTestIP></Login>" +
                 "<Verify><IP>127.0.0.1</IP><Port>{1}</Port></Verify>" +
                 "<Verify2><IP>127.0.0.1</IP><Port>{2}</Port></Verify2>" +
                 "<WebService><IP>127.0.0.1</IP><Port>{3}</Port></WebService></testing></NormeVel>",

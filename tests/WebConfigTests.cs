@@ -26,6 +26,7 @@ namespace Bralefen.Tests
             Assert.Equal(WebConfigDownloadStatus.LOADED_BY_DEFAULT, config.status);
             Assert.Equal(new IPEndPoint(IPAddress.Loopback, StandInFixture.Port("legacyLogin")), config.loginIpEndpoint);
             Assert.Equal(StandInFixture.Port("verify2"), config.secondVerifyIpEndpoint.Port);
+            Assert.Equal(IPAddress.Parse("127.0.0.9"), config.iOSTestLoginIP);
             Assert.Equal(StandInFixture.Port("base"), config.webServiceIpEndpoint.Port);
             Assert.Equal("http://www.testportal.example/a/b?x=1&y=2",
                 config.BuildTorvaRenUrl("a/b", null, new Dictionary<string, string> { { "x", "1" }, { "y", "2" } }));

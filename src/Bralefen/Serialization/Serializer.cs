@@ -149,18 +149,18 @@ namespace Bralefen.Serialization
         }
 
         /// <summary>
-        /// Writes an Int16 length prefix followed by the encoded bytes. For WIDE_UTF8 the prefix is
-        /// the byte count; for every other type it is the character count, which the reader doubles
-        /// for WIDE. Lengths above 32767 wrap when cast to short.
+        /// Writes an Int16 length prefix followed by the encoded bytes. For WIDE the prefix is the
+        /// character count, which the reader doubles; for every other type it is the byte count.
+        /// Lengths above 32767 wrap when cast to short.
         /// </summary>
         public static void Serialize(Stream stream, string value, StringType stringType)
         {
             CheckValueIsNotNull(value);
 
             // Write variable string length as Int16
-            if (stringType == StringType.WIDE_UTF8)
+            if (stringType != StringType.WIDE)
             {
-                short strLength = (short)Encoding.UTF8.GetByteCount(value);
+                short strLength = (short)EncodeString(value, stringType).Length;
                 Serializer.Serialize(stream, strLength);
             }
             else

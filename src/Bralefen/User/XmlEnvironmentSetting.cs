@@ -26,7 +26,7 @@ namespace Bralefen.User
         {
             m_xmlNode = xml;
 
-            XmlNode iosTestIPxmlNode = xml.SelectSingleNode("//Login//IOSTestIP");
+            XmlNode iosTestIPxmlNode = xml.SelectSingleNode("Login//IOSTestIP");
             if (iosTestIPxmlNode != null)
             {
                 string ipStr = iosTestIPxmlNode.InnerText;
