@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Bralefen.User;
 using Bralefen.User.TreasureChest;
+using StandIn;
 using Xunit;
 
 namespace Bralefen.Tests
@@ -192,6 +193,19 @@ namespace Bralefen.Tests
             seller.RequestBuyChest(23);
             Pump(() => bob.responses.Count == 1);
             Assert.Equal(TreasureChestOperationAckType.UNDEF, bob.responses[0].result);
+        }
+
+        [Fact]
+        public void GrantedChestAndKeysArriveAsNew()
+        {
+            Handler alice;
+            TreasureChestModel model = Loaded("alice", out alice);
+            var service = (TreasureChestService)StandInFixture.host.baseServer.services.Find(s => s is TreasureChestService);
+            uint index = service.GrantChest(1001, (TreasureChestKind)5);
+            service.GrantKeys(1001, (ChestKeyKind)5, 3);
+            Pump(() => alice.events.Count == 4);
+            Assert.Equal(new[] { "ChestNewed " + index + " 5", "ChestUpdated 0 4294967295", "KeyNewed 5 4294967295", "KeyUpdated 0 4294967295" }, alice.events);
+            Assert.Equal(new object[] { "temporary", 3u }, new object[] { Area(model, index), model.keys[5] });
         }
 
         [Fact]

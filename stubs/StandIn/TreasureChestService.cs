@@ -2,7 +2,8 @@
 // each account's chests, keys and grid size from data/chests.json and the market listings across
 // accounts. The server time (QUERY_TIME) is the finance service's. A chest's isExpired is sent as the
 // data file has it (the flag may lag behind endTime, as the client's own expiry sweep allows); the
-// rules judge expiry by endTime.
+// rules judge expiry by endTime. GrantChest and GrantKeys give a connected account chests and keys
+// and push them as the replies send them.
 using System;
 using System.Collections.Generic;
 using Bralefen;
@@ -18,6 +19,8 @@ namespace StandIn
     {
         /// <summary>The prize an opened chest gives, by chest kind.</summary>
         public List<TreasureChestPrize> prizes = new List<TreasureChestPrize>();
+        /// <summary>Days a granted chest lasts from its grant.</summary>
+        public double chestDays;
         public Dictionary<uint, ChestAccount> accounts = new Dictionary<uint, ChestAccount>();
         public List<ChestListing> listings = new List<ChestListing>();
     }
@@ -45,6 +48,7 @@ namespace StandIn
         private readonly Host m_host;
         private readonly ChestData m_data;
         private uint m_lastTradingIndex;
+        private uint m_lastChestIndex;
 
         public TreasureChestService(Host host)
         {
@@ -53,6 +57,10 @@ namespace StandIn
             foreach (ChestListing listing in m_data.listings)
             {
                 listing.tradingIndex = ++m_lastTradingIndex;
+            }
+            foreach (ChestAccount account in m_data.accounts.Values)
+            {
+                account.chests.ForEach(c => m_lastChestIndex = Math.Max(m_lastChestIndex, c.index));
             }
         }
 
@@ -68,11 +76,7 @@ namespace StandIn
             {
                 return;
             }
-            ChestAccount account;
-            if (!m_data.accounts.TryGetValue(user.account.accountId, out account))
-            {
-                account = m_data.accounts[user.account.accountId] = new ChestAccount();
-            }
+            ChestAccount account = Account(user.account.accountId);
             ExpireListings();
             var type = (FinanceUserToServiceCommandType)command.type;
             switch (type)
@@ -81,7 +85,7 @@ namespace StandIn
                     Send(user, new Command(command.type, account.maxGrid));
                     break;
                 case FinanceUserToServiceCommandType.TREASURE_CHEST_REQUEST_CHESTES:
-                    new SequenceCommandSender<TreasureChest, EmptyType>(c => Send(user, c), command.type).Send(account.chests);
+                    SendChests(user, account.chests);
                     break;
                 case FinanceUserToServiceCommandType.TREASURE_CHEST_REQUEST_KEYS:
                     var keys = new List<ChestKey>();
@@ -92,9 +96,7 @@ namespace StandIn
                             keys.Add(new ChestKey { kind = (ChestKeyKind)kind, amount = account.keys[kind] });
                         }
                     }
-                    var reply = new Command(command.type);
-                    reply.WriteVector(keys);
-                    Send(user, reply);
+                    SendKeys(user, keys);
                     break;
                 case FinanceUserToServiceCommandType.TREASURE_CHEST_REQUEST_TRADING_LIST:
                     var kindAsked = (TreasureChestKind)command.ReadUint8();
@@ -118,6 +120,29 @@ namespace StandIn
                 account.maxGrid += account.gridAdded;
                 Send(user, new Command((byte)FinanceServiceToUserCommandType.TREASURE_CHEST_GRID_ADDED_NOTIFY, account.gridAdded));
                 account.gridAdded = 0;
+            }
+        }
+
+        /// <summary>Gives the account a new unused chest of the kind, with the next index and chestDays to
+        /// its end, and pushes it to the account's connections as a chest list; returns its index.</summary>
+        public uint GrantChest(uint accountId, TreasureChestKind kind)
+        {
+            lock (m_host.sync)
+            {
+                var chest = new TreasureChest { index = ++m_lastChestIndex, kind = kind, endTime = DateTime.Now.AddDays(m_data.chestDays) };
+                Account(accountId).chests.Add(chest);
+                Connections(accountId).ForEach(user => SendChests(user, new List<TreasureChest> { chest }));
+                return chest.index;
+            }
+        }
+
+        /// <summary>Adds keys of the kind to the account and pushes them to its connections.</summary>
+        public void GrantKeys(uint accountId, ChestKeyKind kind, uint amount)
+        {
+            lock (m_host.sync)
+            {
+                Account(accountId).keys[(int)kind] += amount;
+                Connections(accountId).ForEach(user => SendKeys(user, new List<ChestKey> { new ChestKey { kind = kind, amount = amount } }));
             }
         }
 
@@ -227,6 +252,28 @@ namespace StandIn
                         (byte)FinanceServiceToUserCommandType.TREASURE_CHEST_TRADING_EXPIRED_NOTIFY).Send(expired);
                 }
             }
+        }
+
+        private ChestAccount Account(uint accountId)
+        {
+            ChestAccount account;
+            if (!m_data.accounts.TryGetValue(accountId, out account))
+            {
+                account = m_data.accounts[accountId] = new ChestAccount();
+            }
+            return account;
+        }
+
+        private void SendChests(Connection user, List<TreasureChest> chests)
+        {
+            new SequenceCommandSender<TreasureChest, EmptyType>(c => Send(user, c), (byte)FinanceServiceToUserCommandType.TREASURE_CHEST_REQUEST_CHESTS_ACK).Send(chests);
+        }
+
+        private void SendKeys(Connection user, List<ChestKey> keys)
+        {
+            var reply = new Command((byte)FinanceServiceToUserCommandType.TREASURE_CHEST_REQUEST_KEYS_ACK);
+            reply.WriteVector(keys);
+            Send(user, reply);
         }
 
         /// <summary>Every open connection of the account (a test process may log one account in twice).</summary>
