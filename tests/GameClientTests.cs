@@ -68,6 +68,21 @@ namespace Bralefen.Tests
         }
 
         [Fact]
+        public void EachGameClientKeepsTheIndexOfItsGame()
+        {
+            var game = new Game();
+            IUserClient client;
+            IGameClient gameClient = Start("alice", "alicepw", game, out client);
+            client.SetGameNameAndID("nogame", 2);
+            IGameClient other = client.CreateGameClient(new Game());
+            // The game's echo comes after the base's answer to the other game client.
+            gameClient.SendCommand(new Command(79, 1u));
+            Assert.True(Poll(client, () => game.others.Count == 1));
+            Assert.Equal(uint.MaxValue, other.gameIndex);
+            client.Disconnect();
+        }
+
+        [Fact]
         public void RankingModelGetsScoresTop3AndResultIntoChat()
         {
             var game = new Game();
@@ -77,8 +92,12 @@ namespace Bralefen.Tests
             game.ranking.SendRankingCommand(UserToRankingCommandType.QUERY_WIN_SCORE);
             game.ranking.SendRankingCommand(UserToRankingCommandType.QUERY_TOP3);
             game.ranking.SendRankingCommand(UserToRankingCommandType.QUERY_RESULT);
-            Assert.True(Poll(client, () => gameClient.chatroomModel.chatMessages.Count == 3));
-            Assert.Equal(new[] { "目前積分 : 40", "本週競賽結束", "第一名 Bob，第二名 Alice" }, gameClient.chatroomModel.chatMessages.Select(c => c.message));
+            Assert.True(Poll(client, () => gameClient.chatroomModel.chatMessages.Count == 5));
+            Assert.Equal(new[] { "週末積分賽 競賽開始", "目前積分 : 40", "連勝加分中", "本週競賽結束", "第一名 Bob，第二名 Alice" }, gameClient.chatroomModel.chatMessages.Select(c => c.message));
+            Assert.Equal("週末積分賽", game.ranking.GetRankingName());
+            Assert.Equal("競賽開始", game.ranking.GetBeginMessage());
+            Assert.Equal("www.ranking.example", game.ranking.GetWebLink());
+            Assert.Equal("連勝加分中", game.ranking.GetMessage());
             Assert.Equal(45u, game.ranking.currentScore);
             string desc = null;
             Assert.True(game.ranking.PopWinScoreMsg(ref desc));

@@ -199,7 +199,9 @@ namespace StandIn
                     break;
                 case UserToBaseCommandType.QUERY_GAME_INDEX:
                     string name = command.ReadString(StringType.NARROW);
-                    connection.Send(new Command((byte)BaseToUserCommandType.GAME_INDEX, (uint)m_games.FindIndex(g => g.name == name)));
+                    var answer = new Command((byte)BaseToUserCommandType.GAME_INDEX, name, StringType.NARROW);
+                    answer.WriteUint32((uint)m_games.FindIndex(g => g.name == name));
+                    connection.Send(answer);
                     break;
                 case UserToBaseCommandType.FIND_THEMES:
                     string game = command.ReadString(StringType.NARROW);

@@ -14,6 +14,10 @@ namespace StandIn
     public class RankingData
     {
         public string name = string.Empty;
+        public string rankName = string.Empty;
+        public string beginMessage = string.Empty;
+        public string webLink = string.Empty;
+        public string winMessage = string.Empty;
         public uint winScore;
         public string winDesc = string.Empty;
         public string result = string.Empty;
@@ -31,6 +35,7 @@ namespace StandIn
         private readonly Host m_host;
         private readonly RankingData m_data;
         private readonly List<KeyValuePair<Connection, byte>> m_links = new List<KeyValuePair<Connection, byte>>();
+        private readonly HashSet<Connection> m_told = new HashSet<Connection>();
 
         public RankingGame(Host host)
         {
@@ -75,6 +80,11 @@ namespace StandIn
             switch ((UserToRankingCommandType)command.type)
             {
                 case UserToRankingCommandType.QUERY_CURRENT_SCORE:
+                    if (m_told.Add(user))
+                    {
+                        var have = new HaveRankingMsg { rankName = m_data.rankName, beginMessage = m_data.beginMessage, webLink = m_data.webLink };
+                        Send(user, new Command((byte)GameToUserCommandType.PASS_COMMAND, new Command((byte)RankingToUserCommandType.HAVE_RANKING, have)));
+                    }
                     reply = new Command((byte)RankingToUserCommandType.USER_CURRENT_SCORE, new ScoreWithDescription { score = player.score });
                     break;
                 case UserToRankingCommandType.QUERY_WIN_SCORE:
@@ -83,10 +93,13 @@ namespace StandIn
                     {
                         Send(link.Key, Items(link.Value, Observer<ushort, PlayerInfo, EmptyType>.S2O_UPDATE_ITEMS, new[] { player }));
                     }
+                    var message = new Command((byte)RankingToUserCommandType.MESSAGE, new PlayMessage { message = m_data.winMessage });
+                    Send(user, new Command((byte)GameToUserCommandType.PASS_COMMAND, message));
                     reply = new Command((byte)RankingToUserCommandType.WIN_SCORE, new ScoreWithDescription { score = m_data.winScore, desc = m_data.winDesc });
                     break;
                 case UserToRankingCommandType.QUERY_TOP3:
-                    reply = new Command((byte)RankingToUserCommandType.TOP3, new TopPlayerInfo(m_data.players.OrderByDescending(p => p.score).ToList()));
+                    // Empty rows fill the places the table lacks.
+                    reply = new Command((byte)RankingToUserCommandType.TOP3, new TopPlayerInfo(m_data.players.OrderByDescending(p => p.score).Concat(Enumerable.Repeat(new PlayerInfo(), 3)).ToList()));
                     break;
                 case UserToRankingCommandType.QUERY_RESULT:
                     reply = new Command((byte)RankingToUserCommandType.RESULT, new ResultInfo { message = m_data.result, prizeMesssage = m_data.prizes });

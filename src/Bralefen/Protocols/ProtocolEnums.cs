@@ -92,7 +92,7 @@ namespace Bralefen.Protocols
         THEMES = 24,
         CAREER_STATS = 25,
         DAILY_REFILL = 26,
-        /// <summary>u32 index of the game named in QUERY_GAME_INDEX, uint.MaxValue if none.</summary>
+        /// <summary>The name (narrow) QUERY_GAME_INDEX sent, then that game's u32 index, uint.MaxValue if none.</summary>
         GAME_INDEX = 30,
     }
 }

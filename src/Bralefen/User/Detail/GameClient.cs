@@ -14,12 +14,14 @@ namespace Bralefen.User.Detail
     {
         private BaseTransceiver m_baseTransceiver;
         private IGameClientCallbacks m_callbacks;
+        private string m_gameName;
         private ChatroomModel m_chatroomModel = new ChatroomModel();
 
         public GameClient(BaseTransceiver baseTransceiver, string gameName, IGameClientCallbacks callbacks)
         {
             m_baseTransceiver = baseTransceiver;
             m_callbacks = callbacks;
+            m_gameName = gameName;
             gameIndex = uint.MaxValue;
             m_baseTransceiver.SendCommand(new Command((byte)UserToBaseCommandType.QUERY_GAME_INDEX, gameName, StringType.NARROW));
         }
@@ -40,7 +42,7 @@ namespace Bralefen.User.Detail
         }
 
         /// <summary>
-        /// Takes the base's GAME_INDEX and REDIRECT_FROM_GAME; commands of other games are left.
+        /// Takes the base's GAME_INDEX of its game and REDIRECT_FROM_GAME; commands of other games are left.
         /// </summary>
         public void OnBaseCommand(Command command)
         {
@@ -48,7 +50,10 @@ namespace Bralefen.User.Detail
             {
                 case BaseToUserCommandType.GAME_INDEX:
                     command.ResetContentPosition();
-                    gameIndex = command.ReadUint32();
+                    if (m_gameName == command.ReadString(StringType.NARROW))
+                    {
+                        gameIndex = command.ReadUint32();
+                    }
                     break;
                 case BaseToUserCommandType.REDIRECT_FROM_GAME:
                     var content = RedirectCommand.InputRedirectCommand(command.contentData);
