@@ -12,7 +12,7 @@ namespace Bralefen.Tests
 {
     /// <summary>
     /// Mail, friends, whispers and the game master through IUserClient.messageClient, with the
-    /// stand-in's message and admin services (accounts mira 1071 and nico 1072).
+    /// stand-in's message and admin services (accounts mira 1071, nico 1072 and olga 1073).
     /// </summary>
     public class MessageTests : IDisposable
     {
@@ -133,6 +133,22 @@ namespace Bralefen.Tests
         }
 
         [Fact]
+        public void MailSentWhileOffArrivesAfterAReconnect()
+        {
+            IUserClient mira = Connect("mira");
+            int count = 0;
+            OnServer(() => (count = service.Box(1071).Count) > 0);
+            Assert.True(Poll(() => mira.messageClient.mailListModel.mailCount == count, mira));
+            Close(mira);
+            Assert.True(Poll(mira.IsDisconnected, mira));
+
+            OnServer(() => { service.Box(1071).Add(new Mail { mailIndex = 13, title = "Back" }); return true; });
+            mira.Connect(UserClientSupport.Parameters("mira", "mirapw"));
+            Assert.True(Poll(() => mira.messageClient.mailListModel.mailList.Exists(m => m.title == "Back"), mira));
+            Assert.Equal(count + 1, (int)mira.messageClient.mailListModel.mailCount);
+        }
+
+        [Fact]
         public void FriendListShowsAFriendsLoginAndLogout()
         {
             IUserClient mira = Connect("mira");
@@ -151,6 +167,28 @@ namespace Bralefen.Tests
         }
 
         [Fact]
+        public void FriendIsAddedChangedAndEnded()
+        {
+            IUserClient olga = Connect("olga");
+            Connect("nico");
+            MessageClient messages = olga.messageClient;
+            var self = new UserName(olga.nickname, olga.accountId);
+            var nico = new UserName("Nico", new AccountId(1072));
+            Func<FriendData_IG> nicoOf = () => messages.friendListModel.FindFriend(nico.accountId);
+            // The unknown name's error permit comes first and adds no one.
+            messages.SendCommand(new Command((byte)MessageType.AddRelationREQ, new AddRelationRequest(self, "Nobody", (FriendRelation)1)));
+            messages.SendCommand(new Command((byte)MessageType.AddRelationREQ, new AddRelationRequest(self, "Nico", (FriendRelation)1)));
+            Assert.True(Poll(() => nicoOf() != null, olga));
+            Assert.True(nicoOf().isOnline);
+            Assert.Single(messages.friendListModel.friends);
+
+            messages.SendCommand(new Command((byte)MessageType.ChangeRelationREQ, new ChangeRelation(self, nico, (FriendRelation)2)));
+            Assert.True(Poll(() => (FriendRelation)2 == nicoOf().relation, olga));
+            messages.SendCommand(new Command((byte)MessageType.ChangeRelationREQ, new ChangeRelation(self, nico, FriendRelation.FRIEND_NONE)));
+            Assert.True(Poll(() => nicoOf() == null, olga));
+        }
+
+        [Fact]
         public void WhisperWithChineseTextIsRelayedWhole()
         {
             IUserClient mira = Connect("mira");
@@ -164,7 +202,7 @@ namespace Bralefen.Tests
         }
 
         [Fact]
-        public void GameMasterConnectsIsBusyWhispersMarksLoudAndMutes()
+        public void GameMasterConnectsIsBusyWhispersMarksLoudMutesAndUnmutes()
         {
             IUserClient mira = Connect("mira");
             MessageClient messages = mira.messageClient;
@@ -183,8 +221,10 @@ namespace Bralefen.Tests
             admin.Loud(1071);
             Assert.True(Poll(() => OnServer(() => admin.loudUsers.Contains(1071)), mira));
             Assert.True(messages.muteInfo.isLoud);
-            admin.Mute(1071);
-            Assert.True(Poll(() => messages.muteInfo.muteByMaster == "客服小美", mira));
+            admin.Mute(1071, 60000);
+            Assert.True(Poll(() => messages.muteInfo.isMute && messages.muteInfo.muteByMaster == "客服小美", mira));
+            admin.Unmute(1071);
+            Assert.True(Poll(() => !messages.muteInfo.isMute && messages.muteInfo.muteByMaster.Length == 0, mira));
             admin.DisconnectUser(1071);
             Assert.True(Poll(() => !messages.serviceMasterInfo.isReady, mira));
         }

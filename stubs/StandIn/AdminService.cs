@@ -1,6 +1,6 @@
 // Stand-in game servers: the admin service. Its game master (data/admin.json) connects to a user,
-// is busy or free, whispers, marks the user loud and mutes the user; the user's client answers a
-// whisper with SET_WHISPER_RESULT and a loud mark with SET_USER_LOUD, which are kept here.
+// is busy or free, whispers, marks the user loud, mutes and unmutes the user; the user's client
+// answers a whisper with SET_WHISPER_RESULT and a loud mark with SET_USER_LOUD, which are kept here.
 using System.Collections.Generic;
 using Bralefen.Common;
 using Bralefen.Protocols;
@@ -90,12 +90,19 @@ namespace StandIn
             return Send(accountId, new Command((byte)AdminServiceToUserCommandType.LOUD_USER));
         }
 
-        public bool Mute(uint accountId)
+        /// <summary>Mutes the user for duration ms; the mute's deadline goes by the message service.</summary>
+        public bool Mute(uint accountId, uint duration)
         {
-            return Send(accountId, new Command((byte)AdminServiceToUserCommandType.MASTER_MUTE_USER, master.nickname, StringType.WIDE));
+            return Send(accountId, new Command((byte)AdminServiceToUserCommandType.MASTER_MUTE_USER, master.nickname, StringType.WIDE))
+                && Send(accountId, new Command((byte)MessageServiceToUserCommandType.MUTE_DEADLINE, duration), ServiceType.MESSAGE);
         }
 
-        private bool Send(uint accountId, Command command)
+        public bool Unmute(uint accountId)
+        {
+            return Send(accountId, new Command((byte)MessageServiceToUserCommandType.UNMUTE), ServiceType.MESSAGE);
+        }
+
+        private bool Send(uint accountId, Command command, ServiceType service = ServiceType.ADMIN)
         {
             lock (m_host.sync)
             {
@@ -104,7 +111,7 @@ namespace StandIn
                 {
                     return false;
                 }
-                m_host.baseServer.SendFromService(user, ServiceType.ADMIN, command);
+                m_host.baseServer.SendFromService(user, service, command);
                 return true;
             }
         }

@@ -1,5 +1,6 @@
 // Stand-in game servers: the message service. Mail boxes (data/mail.json), friend lists
-// (data/friends.json), friends' login/logout notices and whispers, all nested in ICALLCALL_COMMAND.
+// (data/friends.json) and their adds and changes, friends' login/logout notices and whispers, all
+// nested in ICALLCALL_COMMAND.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -152,6 +153,36 @@ namespace StandIn
                         });
                     }
                     break;
+
+                case (byte)MessageType.AddRelationREQ:
+                    AddRelationRequest add = request.ReadObject<AddRelationRequest>();
+                    Account added = m_host.accounts.Find(a => a.nickname == add.friendName);
+                    if (added == null)
+                    {
+                        Send(user, GtMessageServiceToUserCommandType.ADD_FRIEND, new AddRelationPermit(NameOf(user.account), new FriendData_IG()));
+                        break;
+                    }
+                    List<Friend> list = friends[user.account.accountId] = FriendsOf(user.account.accountId);
+                    list.RemoveAll(f => f.accountId == added.accountId);
+                    var friend = new Friend { accountId = added.accountId, relation = (byte)add.relation };
+                    list.Add(friend);
+                    Send(user, GtMessageServiceToUserCommandType.ADD_FRIEND, new AddRelationPermit(NameOf(user.account), DataOf(friend, added)));
+                    break;
+
+                case (byte)MessageType.ChangeRelationREQ:
+                    ChangeRelation change = request.ReadObject<ChangeRelation>();
+                    List<Friend> mine = FriendsOf(user.account.accountId);
+                    Friend changed = mine.Find(f => f.accountId == change.friend.accountId.id);
+                    if (changed != null)
+                    {
+                        changed.relation = (byte)change.relation;
+                        if (FriendRelation.FRIEND_NONE == change.relation)
+                        {
+                            mine.Remove(changed);
+                        }
+                        Send(user, GtMessageServiceToUserCommandType.CHANGE_RELATION, change);
+                    }
+                    break;
             }
         }
 
@@ -201,8 +232,7 @@ namespace StandIn
                 Account account = m_host.FindAccount(new AccountId(friend.accountId));
                 if (account != null)
                 {
-                    UserState state = m_host.baseServer.FindUser(friend.accountId) != null ? UserState.IG_ONLINE : UserState.NONE;
-                    list.Add(new FriendData_IG(NameOf(account), friend.groupId, (FriendRelation)friend.relation, state));
+                    list.Add(DataOf(friend, account));
                 }
             }
             Send(user, GtMessageServiceToUserCommandType.FRIEND_LIST, new FriendList(self, UserState.IG_ONLINE, list));
@@ -230,6 +260,13 @@ namespace StandIn
         {
             List<Friend> list;
             return friends.TryGetValue(accountId, out list) ? list : new List<Friend>();
+        }
+
+        /// <summary>A friend as the user's list shows it, online if the friend is connected.</summary>
+        private FriendData_IG DataOf(Friend friend, Account account)
+        {
+            UserState state = m_host.baseServer.FindUser(friend.accountId) != null ? UserState.IG_ONLINE : UserState.NONE;
+            return new FriendData_IG(NameOf(account), friend.groupId, (FriendRelation)friend.relation, state);
         }
 
         private static UserName NameOf(Account account)

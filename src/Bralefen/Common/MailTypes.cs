@@ -1,7 +1,9 @@
 namespace Bralefen.Common
 {
     /// <summary>
-    /// Mail requests to the message service, nested in its ICALLCALL command.
+    /// Mail and friend requests to the message service, nested in its ICALLCALL command. The
+    /// service answers a friend request with ADD_FRIEND or CHANGE_RELATION, whose codes (5, 6) the
+    /// mail requests already take on this side.
     /// </summary>
     public enum MessageType : byte
     {
@@ -11,6 +13,8 @@ namespace Bralefen.Common
         UpdateMailREQ = 4,
         InsertMailREQ = 5,
         DeleteMailREQ = 6,
+        AddRelationREQ = 7,
+        ChangeRelationREQ = 8,
     }
 
     public enum MailSucessFailState : int

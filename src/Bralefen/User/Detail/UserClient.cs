@@ -62,6 +62,8 @@ namespace Bralefen.User.Detail
             m_base = null;
             // Game clients send through the base link they were made on.
             m_gameClients.Clear();
+            // A new session's mail, friends and mute state start afresh.
+            m_messageClient = new MessageClient(this);
             if (DirectlyConnectToBase)
             {
                 ConnectBase(m_cp);

@@ -57,6 +57,11 @@ namespace Bralefen.User.Message
 
         public void PermitAddRelation(AddRelationPermit permit)
         {
+            // An error permit carries only the user name: there is no friend to add.
+            if (permit.friend.bio.accountId == AccountId.INVALID)
+            {
+                return;
+            }
             m_friends.RemoveAll(friend => friend.bio.accountId == permit.friend.bio.accountId);
             m_friends.Add(permit.friend);
             m_strangers.Remove(permit.friend.bio.nickname);

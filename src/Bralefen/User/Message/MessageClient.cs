@@ -101,6 +101,15 @@ namespace Bralefen.User.Message
                     friendListModel.NotifyLogout(newLogoutNotify);
                     break;
 
+                case MessageServiceToUserCommandType.UNMUTE:
+                    m_muteInfo.ResetMute();
+                    break;
+
+                case MessageServiceToUserCommandType.MUTE_DEADLINE:
+                    // Carries the mute's duration in milliseconds.
+                    m_muteInfo.SetMute(new ExpiredTime(command.ReadUint32()));
+                    break;
+
                 case MessageServiceToUserCommandType.ICALLCALL_COMMAND:
                     // This command type carries a second, nested command, dispatched by
                     // ReceiveICallCallCommand.
