@@ -176,15 +176,15 @@ namespace Bralefen.Tests
             var nico = new UserName("Nico", new AccountId(1072));
             Func<FriendData_IG> nicoOf = () => messages.friendListModel.FindFriend(nico.accountId);
             // The unknown name's error permit comes first and adds no one.
-            messages.SendCommand(new Command((byte)MessageType.AddRelationREQ, new AddRelationRequest(self, "Nobody", (FriendRelation)1)));
-            messages.SendCommand(new Command((byte)MessageType.AddRelationREQ, new AddRelationRequest(self, "Nico", (FriendRelation)1)));
+            messages.SendCommand(new Command((byte)GtMessageServiceToUserCommandType.ADD_FRIEND, new AddRelationRequest(self, "Nobody", (FriendRelation)1)));
+            messages.SendCommand(new Command((byte)GtMessageServiceToUserCommandType.ADD_FRIEND, new AddRelationRequest(self, "Nico", (FriendRelation)1)));
             Assert.True(Poll(() => nicoOf() != null, olga));
             Assert.True(nicoOf().isOnline);
             Assert.Single(messages.friendListModel.friends);
 
-            messages.SendCommand(new Command((byte)MessageType.ChangeRelationREQ, new ChangeRelation(self, nico, (FriendRelation)2)));
+            messages.SendCommand(new Command((byte)GtMessageServiceToUserCommandType.CHANGE_RELATION, new ChangeRelation(self, nico, (FriendRelation)2)));
             Assert.True(Poll(() => (FriendRelation)2 == nicoOf().relation, olga));
-            messages.SendCommand(new Command((byte)MessageType.ChangeRelationREQ, new ChangeRelation(self, nico, FriendRelation.FRIEND_NONE)));
+            messages.SendCommand(new Command((byte)GtMessageServiceToUserCommandType.CHANGE_RELATION, new ChangeRelation(self, nico, FriendRelation.FRIEND_NONE)));
             Assert.True(Poll(() => nicoOf() == null, olga));
         }
 

@@ -154,7 +154,7 @@ namespace StandIn
                     }
                     break;
 
-                case (byte)MessageType.AddRelationREQ:
+                case (byte)GtMessageServiceToUserCommandType.ADD_FRIEND:
                     AddRelationRequest add = request.ReadObject<AddRelationRequest>();
                     Account added = m_host.accounts.Find(a => a.nickname == add.friendName);
                     if (added == null)
@@ -169,7 +169,7 @@ namespace StandIn
                     Send(user, GtMessageServiceToUserCommandType.ADD_FRIEND, new AddRelationPermit(NameOf(user.account), DataOf(friend, added)));
                     break;
 
-                case (byte)MessageType.ChangeRelationREQ:
+                case (byte)GtMessageServiceToUserCommandType.CHANGE_RELATION:
                     ChangeRelation change = request.ReadObject<ChangeRelation>();
                     List<Friend> mine = FriendsOf(user.account.accountId);
                     Friend changed = mine.Find(f => f.accountId == change.friend.accountId.id);

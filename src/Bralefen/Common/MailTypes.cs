@@ -1,20 +1,17 @@
 namespace Bralefen.Common
 {
     /// <summary>
-    /// Mail and friend requests to the message service, nested in its ICALLCALL command. The
-    /// service answers a friend request with ADD_FRIEND or CHANGE_RELATION, whose codes (5, 6) the
-    /// mail requests already take on this side.
+    /// Mail requests to the message service, nested in its ICALLCALL command. Their codes follow
+    /// GtMessageServiceToUserCommandType's, whose codes the whisper and friend requests use.
     /// </summary>
     public enum MessageType : byte
     {
-        GetMailBaseREQ = 1,
-        GetMailListREQ = 2,
-        GetMailContentREQ = 3,
-        UpdateMailREQ = 4,
-        InsertMailREQ = 5,
-        DeleteMailREQ = 6,
-        AddRelationREQ = 7,
-        ChangeRelationREQ = 8,
+        GetMailBaseREQ = 25,
+        GetMailListREQ = 26,
+        GetMailContentREQ = 27,
+        UpdateMailREQ = 28,
+        InsertMailREQ = 29,
+        DeleteMailREQ = 30,
     }
 
     public enum MailSucessFailState : int
