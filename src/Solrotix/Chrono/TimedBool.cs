@@ -60,15 +60,15 @@ namespace Solrotix.Chrono
 		// non-lock
 		public uint TicksUntilTrue()
 		{
-			uint now = TickClock.now;
+			uint elapsed = TickClock.now - (m_deadline - m_duration);
 			// Returns 0 once the deadline has passed instead of underflowing.
-			return (m_deadline > now) ? m_deadline - now : 0;
+			return (elapsed < m_duration) ? m_duration - elapsed : 0;
 		}
 
 		public void Restart()
 		{
-			// Adding to now can wrap past uint.MaxValue, and the deadline then looks already
-			// reached.
+			// Adding to now can wrap past uint.MaxValue; ToBool compares the elapsed ticks, so the
+			// wrap does no harm.
 			m_deadline = TickClock.now + m_duration;
 		}
 
@@ -98,7 +98,7 @@ namespace Solrotix.Chrono
 
 		public bool ToBool()
 		{
-			return (TickClock.now >= m_deadline);
+			return (TickClock.now - (m_deadline - m_duration) >= m_duration);
 		}
 	}
 }
