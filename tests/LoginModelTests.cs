@@ -4,6 +4,7 @@ using Bralefen.Types;
 using Bralefen.User;
 using Bralefen.User.Login;
 using LanvaNix;
+using LanvaNix.Network;
 using LanvaNix.Protocols;
 using StandIn;
 using Xunit;
@@ -102,6 +103,35 @@ namespace Bralefen.Tests
             verify.RequestToVerifyCode("bob", 4);
             Assert.True(StandInFixture.Poll(() => verify.hsEncodePic != null, verify.MainProcess));
             Assert.Equal((byte)'1', verify.hsEncodePic.pictures[0].pixels[0]);
+        }
+
+        /// <summary>
+        /// A server hang-up reconnects a reconnectable transmitter and closes any other; closing
+        /// a closed transmitter does nothing.
+        /// </summary>
+        [Fact]
+        public void TransmitterReconnectsOrClosesWhenTheServerHangsUp()
+        {
+            Server server = StandInFixture.host.FindServer("verify");
+            var transmitter = new Transmitter { isReconnectable = true, userName = "hangup" };
+            int readies = 0;
+            transmitter.OnReadyEvent += () => ++readies;
+            transmitter.SetRemoteAddress(new IPEndPoint(IPAddress.Loopback, server.port));
+            transmitter.Connect(new TransmitterConnectParameters { isEncrypt = true, minorVersion = 1, bufferSize = 30, timeoutms = 10000 });
+            System.Action hangUp = () =>
+            {
+                lock (StandInFixture.host.sync)
+                {
+                    server.connections.Find(c => c.isOpen && c.login != null && c.login.userName == "hangup").Close();
+                }
+            };
+            Assert.True(StandInFixture.Poll(() => readies == 1, transmitter.MainProcess));
+            hangUp();
+            Assert.True(StandInFixture.Poll(() => readies == 2, transmitter.MainProcess));
+            transmitter.isReconnectable = false;
+            hangUp();
+            Assert.True(StandInFixture.Poll(() => transmitter.isClosed, transmitter.MainProcess));
+            transmitter.Close();
         }
 
         [Fact]

@@ -219,11 +219,11 @@ namespace LanvaNix.Network
 
     public void MainProcess()
     {
-      if (m_socket == null) {
+      if (m_socket == null && TRANSMIT_STATUS.RECONNECT != transStatus) {
         return;
       }
 
-      if (!isSocketConnected) {
+      if (TRANSMIT_STATUS.RECONNECT != transStatus && !isSocketConnected) {
         if (m_disconnectStatus == DISCONNECT_STATUS.CONNECTED || m_disconnectStatus == DISCONNECT_STATUS.CONNECTING) {
           // 網内から切断
           if (OnDisconnectEvent != null) {
@@ -231,6 +231,7 @@ namespace LanvaNix.Network
           }
           m_disconnectStatus = DISCONNECT_STATUS.DISCONNECT;
           Close();
+          transStatus = isReconnectable && !m_shutdown && TRANSMIT_STATUS.LOGOUT != transStatus ? TRANSMIT_STATUS.RECONNECT : TRANSMIT_STATUS.NULL;
         }
         return;
       }
@@ -411,6 +412,7 @@ namespace LanvaNix.Network
       }
 
       if (isReconnectable && !m_shutdown) {
+        Close();
         transStatus = TRANSMIT_STATUS.RECONNECT;
       } else {
         Close();
@@ -482,6 +484,9 @@ namespace LanvaNix.Network
 
     public void Close()
     {
+      if (m_socket == null) {
+        return;
+      }
       if (isSocketConnected) {
         m_socket.Shutdown(SocketShutdown.Both);
       }
