@@ -88,6 +88,16 @@ namespace Bralefen.Tests
         }
 
         [Fact]
+        public void ChestsRefuseADuplicateIndexWithoutKeepingIt()
+        {
+            var chests = new Chests();
+            chests.AddChest(new TreasureChest { index = 3 });
+            Assert.ThrowsAny<ArgumentException>(() => chests.AddChest(new TreasureChest { index = 3 }));
+            chests.RemoveChest(chests.GetChest(3));
+            Assert.Empty(chests.Get());
+        }
+
+        [Fact]
         public void ChestListIsSortedIntoGridTemporaryAndExpired()
         {
             Handler alice;

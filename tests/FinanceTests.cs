@@ -99,16 +99,18 @@ namespace Bralefen.Tests
             data.prizes.Add(Prize(1, PrizeCode.PRIZE_CODE_ICOIN, 100));
             data.prizes.Add(Prize(2, "0101001A", 2));
             data.prizes.Add(Prize(3, PrizeCode.PRIZE_CODE_ICOIN, 30, deadlineSeconds: -60));
+            data.prizes.Add(Prize(4, PrizeCode.PRIZE_CODE_GOLD, 5));
             Connect(data, AutoGetFlag.NONE);
             Assert.True(Loaded());
 
-            m_finance.ClickRetrieveItems(new[] { 1, 0, 2, 3, 0, 0, 0 });
+            m_finance.ClickRetrieveItems(new[] { 1, 4, 2, 3, 0, 0, 0 });
             Assert.True(Frames(() => m_receipts.Count == 1 && m_user.money == 600));
             Receipt receipt = m_receipts[0];
-            Assert.Equal(new[] { 1, 100, 1, 1, 500 }, new[] { receipt.icoinCount, receipt.icoinTotal, receipt.vitemCount, receipt.errorCount, receipt.playerIcoin });
+            Assert.Equal(new[] { 1, 100, 1, 5, 1, 1, 500 }, new[] { receipt.icoinCount, receipt.icoinTotal, receipt.goldCount, receipt.goldTotal,
+                receipt.vitemCount, receipt.errorCount, receipt.playerIcoin });
             Assert.Equal(RequestResultType.SUCCESS, receipt.dataMap[2].result);
             Assert.Equal(RequestResultType.ERROR, receipt.dataMap[3].result);
-            Assert.Equal(2, m_finance.GetItemAmount(PageType.ALREADY));
+            Assert.Equal(3, m_finance.GetItemAmount(PageType.ALREADY));
         }
 
         [Fact]

@@ -112,6 +112,24 @@ namespace Bralefen.Tests
         }
 
         [Fact]
+        public void PrizeMailTakesTheTemplateOfItsNumberAndAnAttachmentMailLeavesNoFlicker()
+        {
+            IUserClient olga = Connect("olga");
+            MailListModel mail = olga.messageClient.mailListModel;
+            var bodies = new Dictionary<int, string>();
+            mail.OnUpdateMailContentEvent += (index, info) => bodies[index] = info.content;
+            Assert.True(Poll(() => mail.mailList.Count == 1 && mail.hasFlickerMail, olga));
+
+            olga.messageClient.GetMailContent(31);
+            Assert.True(Poll(() => bodies.ContainsKey(31), olga));
+            Assert.Equal("恭喜您參加春節活動，並獲得獎項：金幣 100 枚，欲領取該獎品請點右側'領取鈕'。", bodies[31]);
+            // The unread attachment mail was never counted, so reading it leaves the count at 0.
+            olga.messageClient.GetMailContent(30);
+            Assert.True(Poll(() => bodies.ContainsKey(30), olga));
+            Assert.False(mail.hasFlickerMail);
+        }
+
+        [Fact]
         public void DeleteMailAfterAFailedDelete()
         {
             IUserClient nico = Connect("nico");

@@ -59,6 +59,31 @@ namespace Bralefen.Tests
         }
 
         [Fact]
+        public void MailRecordsAndEventPayloadsGoOutAtTheLengthTheyHold()
+        {
+            // Two mails back to back: the second is read where the first ends.
+            var mails = new System.IO.MemoryStream();
+            new GtMailInfo { mailIndex = 1, content = "hi", size = 2 }.Serialize(mails);
+            new GtMailInfo { mailIndex = 2, title = "二", content = "你好", size = 4 }.Serialize(mails);
+            mails.Position = 0;
+            GtMailInfo first = new GtMailInfo(), second = new GtMailInfo();
+            first.Deserialize(mails);
+            second.Deserialize(mails);
+            Assert.Equal(new object[] { "hi", 2, "二", "你好" }, new object[] { first.content, second.mailIndex, second.title, second.content });
+
+            // A written stream's spare capacity is not sent.
+            var written = new System.IO.MemoryStream();
+            written.Write(new byte[] { 7, 8, 9 }, 0, 3);
+            Func<System.IO.MemoryStream, byte[]> sent = payload =>
+            {
+                var command = new Command(1);
+                command.WriteObject(new Bralefen.User.ServiceEvent((ServiceEventType)1, ServiceType.FINANCE, payload));
+                return Serialize(command);
+            };
+            Assert.Equal(sent(new System.IO.MemoryStream(new byte[] { 7, 8, 9 }, 0, 3, true, true)), sent(written));
+        }
+
+        [Fact]
         public void JsonlizableRoundTripsThroughJsonlization()
         {
             var key = new UserClientKey(37) { variation = 4 };

@@ -310,8 +310,7 @@ namespace StandIn
 
     /// <summary>
     /// A GtMailList as the client reads it: ten records, each 4-aligned and ending after size + 1
-    /// body bytes (GtMailInfo.Serialize always writes the full 201, which ten times over would not
-    /// fit in one command).
+    /// body bytes, as GtMailInfo.Serialize writes them.
     /// </summary>
     public class MailPage : CustomizeSerializable
     {
@@ -336,7 +335,7 @@ namespace StandIn
                 var record = new MemoryStream();
                 info.Serialize(record);
                 Serializer.AdjustGtAlignment(stream, info);
-                stream.Write(record.GetBuffer(), 0, (int)record.Length - MailBasicTypes.ICALL_MAILCONTENT_LENGTH + info.size + 1);
+                stream.Write(record.GetBuffer(), 0, (int)record.Length);
             }
         }
 

@@ -38,9 +38,8 @@ namespace Bralefen.User
         {
             this.serviceEventType = serviceEventType;
             this.type = type;
-            // Wraps the source's whole underlying buffer, which can be longer than its written
-            // length, so trailing unused bytes are included.
-            this.buffer = new MemoryStream(stream.GetBuffer());
+            // Copies only the written length of the source, not the unused rest of its buffer.
+            this.buffer = new MemoryStream(stream.ToArray());
         }
         
         #region Serialization

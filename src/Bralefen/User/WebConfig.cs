@@ -200,11 +200,11 @@ namespace Bralefen.User
 
             SetCurrentWebEnvironment(webEnvironmentType);
 
-            LoadConfigFile();
-
             m_loaderTimer.Start(10 * 1000);
 
             m_status = WebConfigDownloadStatus.LOADING;
+
+            LoadConfigFile();
         }
 
         //
@@ -219,11 +219,11 @@ namespace Bralefen.User
 
             SetCurrentWebEnvironment(settingWebEnvironmentType);
 
-            LoadConfigFile();
-
             m_loaderTimer.Start(10 * 1000);
 
             m_status = WebConfigDownloadStatus.LOADING;
+
+            LoadConfigFile();
         }
 
         //
@@ -263,8 +263,8 @@ namespace Bralefen.User
         {
             string url = "http://" + contentDomain + CONTENT_DOMAIN_COMMON_PATH + IP_LIST_FILE_NAME;
             m_configLoader = new WebClient();
-            m_configLoader.OpenReadAsync(new Uri(url));
             m_configLoader.OpenReadCompleted += new OpenReadCompletedEventHandler(DownloadIpListXmlCompleted);
+            m_configLoader.OpenReadAsync(new Uri(url));
 
             System.Threading.ThreadPool.QueueUserWorkItem(TimeoutProcess);
         }
@@ -312,7 +312,10 @@ namespace Bralefen.User
             {
                 m_xmlFile = new XmlDocument();
                 m_xmlFile.XmlResolver = null;
-                m_xmlFile.Load(e.Result);
+                using (e.Result)
+                {
+                    m_xmlFile.Load(e.Result);
+                }
                 LoadXmlToStructure(m_xmlFile);
                 return true;
             }
@@ -537,7 +540,7 @@ namespace Bralefen.User
             // 轉址(al.aspx)頁放在網站根目錄底下
             string url = BuildTorvaRenUrl("common/al.aspx", subdomain, parameters);
 
-            return url.Replace("http:", "https:");
+            return "https:" + url.Substring("http:".Length);
         }
 
         //
@@ -571,7 +574,7 @@ namespace Bralefen.User
                 for (uint i = 0; i < keys.Length; ++i)
                 {
                     string key = keys[i] as string;
-                    paramToString = paramToString + key + "=" + parameters[key] + "&";
+                    paramToString = paramToString + key + "=" + Uri.EscapeDataString(parameters[key]) + "&";
                 }
 
                 paramToString = paramToString.Substring(0, paramToString.Length - 1); //最後一個&拿掉

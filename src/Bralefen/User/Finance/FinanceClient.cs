@@ -649,8 +649,8 @@ namespace Bralefen.User.Finance
 
         /// <summary>
         /// The map entry is written before the early returns, so claimed and expired items are
-        /// still stored. This expiry check uses the local clock, while the page sorting uses the
-        /// server time.
+        /// still stored. This expiry check uses the server time, as the page sorting does, so an
+        /// item skipped there as automatic is the same one queued here.
         /// </summary>
         private void SetExchangeItemData(ExchangeItemData itemData)
         {
@@ -659,7 +659,7 @@ namespace Bralefen.User.Finance
             {
                 return;
             }
-            if (itemData.getDeadline < DateTime.Now && DateTime.MinValue != itemData.getDeadline)
+            if (itemData.getDeadline < this.m_serverTime && DateTime.MinValue != itemData.getDeadline)
             {
                 return;
             }
@@ -745,6 +745,8 @@ namespace Bralefen.User.Finance
         private void ProcessRequestResult(ExchangeRequestResult requestResult, int icoin)
         {
             int vitemCount = 0;
+            int goldCount = 0;
+            int goldTotal = 0;
             int icoinCount = 0;
             int icoinTotal = 0;
             int errorCount = 0;
@@ -878,6 +880,11 @@ namespace Bralefen.User.Finance
                             ++icoinCount;
                             icoinTotal += (int)itemData.itemAmount;
                         }
+                        else if (itemPrize.isGold)
+                        {
+                            ++goldCount;
+                            goldTotal += (int)itemData.itemAmount;
+                        }
                         else
                         {
                             ++vitemCount;
@@ -901,7 +908,7 @@ namespace Bralefen.User.Finance
                 this.m_isRequestSendByPlayer = false;
 
                 Tracer.WriteVerbose("傳送領取結果資料給FLASH~開始");
-                this.SendShowReceiptEventToView(vitemCount, 0, 0, icoinCount, icoinTotal, icoinQuantity, errorCount, this.financeModel.DataMap);
+                this.SendShowReceiptEventToView(vitemCount, goldCount, goldTotal, icoinCount, icoinTotal, icoinQuantity, errorCount, this.financeModel.DataMap);
             }
         }
 

@@ -82,8 +82,8 @@ namespace Bralefen.User.Message
             MailBasicTypes.SerializeString(stream, title, ICALL_MAILTITLE_LENGTH);
             Serializer.AdjustGtAlignment(stream, m_longCreateTime);
             Serializer.Serialize(stream, m_longCreateTime);
-            // Content always goes out as a full 201-character field, whatever size says.
-            MailBasicTypes.SerializeString(stream, content, 201);
+            // Content goes out as size + 1 characters, the terminator included, as Deserialize reads it.
+            MailBasicTypes.SerializeString(stream, content, size + 1);
         }
 
         public void Deserialize(Stream stream)

@@ -324,7 +324,8 @@ namespace Bralefen.User.Message
                 // is returned earlier and never gets here.
                 if (!mailInfo.isRead)
                 {
-                    if (mailInfo.type != (int)GT_MAIL_TYPE.ICALL)
+                    // Attachment mails were never counted, as in the list and delete paths.
+                    if (mailInfo.type != (int)GT_MAIL_TYPE.ICALL && !mailInfo.hasAttachment)
                     {
                         m_flashNum--;
                     }
@@ -368,9 +369,10 @@ namespace Bralefen.User.Message
             */
             string[] correctContent = { "恭喜您參加{0}活動，並獲得獎項：{1}，該獎項已匯入您的遊戲帳號中。", "恭喜您參加{0}活動，並獲得獎項：{1}，欲領取該獎品請點右側'領取鈕'。", "恭喜您參加{0}活動，並獲得虛擬寶物{1}，欲領取該獎品請點右側'領取鈕'。", "恭喜您參加{0}活動，並獲得獎項：{1}，請速至官網「領獎中心」領取，領獎中心網址為 https://prize.example/Prize/index.aspx", "{0}，獲得{1}，欲領取該獎品請點右側'領取鈕'。", "{0}，獲得{1}，請速至官網「領獎中心」領取，領獎中心網址為 https://prize.example/Prize/index.aspx" };
             string[] message = content.Split(',');
-            // The template is picked by the length of the first field, not by its value: a first
-            // field of 3 characters selects correctContent[2]. Lengths 1 to 6 are valid.
-            int index = message[0].Length;
+            // The template is picked by the value of the first field: 3 selects correctContent[2].
+            // Values 1 to 6 are valid; a field that is not a number counts as 0.
+            int index;
+            int.TryParse(message[0], out index);
             if (index < 1 || index > 6) return string.Empty;
             // Split never returns null items; the real guard is that at least three fields exist.
             if (message.Length < 3 || message[1] == null || message[2] == null) return string.Empty;

@@ -112,8 +112,7 @@ namespace Bralefen.User.Ranking
         #region Methods
 
         /// <summary>
-        /// Assumes all three slots hold instances; after the parameterless constructor they are
-        /// null and this throws.
+        /// Assumes all three slots hold instances, as both constructors leave them.
         /// </summary>
         public void Clear()
         {
@@ -130,11 +129,13 @@ namespace Bralefen.User.Ranking
         #region Creator
 
         /// <summary>
-        /// The array is sized to three but its slots stay null until filled.
+        /// The array is sized to three, each slot an empty player.
         /// </summary>
         public TopPlayerInfo()
         {
             this.topPlayer = new PlayerInfo[3];
+            for (int i = 0; i < 3; i++)
+                this.topPlayer[i] = new PlayerInfo();
         }
 
         /// <summary>

@@ -147,7 +147,7 @@ namespace Bralefen.User.Ranking
         {
             // Appends exactly three players to the caller's list. Needs topPlayer to have at least
             // three entries.
-            topPlayerInfo.Capacity = 3;
+            topPlayerInfo.Capacity = topPlayerInfo.Count + 3;
             for (UInt32 i = 0; i < 3; ++i)
             {
                 topPlayerInfo.Add(new PlayerInfo(m_topPlayerInfo.topPlayer[i]));

@@ -43,10 +43,10 @@ namespace Bralefen.User.TreasureChest
         }
         public void AddChest(Bralefen.User.TreasureChest.TreasureChest chest)
         {
+            // Dictionary.Add throws on a chest index already present, so a duplicate is refused
+            // before the list grows.
+            m_chestsIsExist.Add(chest.index, (uint)m_chestsArray.Count);
             m_chestsArray.Add(chest);
-            // Dictionary.Add throws on a chest index already present, so duplicates are refused
-            // after the list has grown.
-            m_chestsIsExist.Add(chest.index, (uint)(m_chestsArray.Count - 1));
         }
         public void RemoveChest(Bralefen.User.TreasureChest.TreasureChest chest)
         {
