@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Bralefen.Common;
 using Bralefen.Serialization;
 using Bralefen.Types;
+using Bralefen.User.Finance;
 using Bralefen.User.Message;
 using Bralefen.User.TreasureChest;
 using LanvaNix.Protocols;
@@ -68,6 +69,49 @@ namespace Bralefen.Tests
             var back = new UserClientKey();
             Jsonlization.Dejsonlize(json, ref back);
             Assert.Equal(new object[] { (short)37, UserClientType.FLASH, 4u }, new object[] { back.gameKind, back.userClientType, back.variation });
+        }
+
+        [Fact]
+        public void GtFieldsAndCharArraysKeepTheStreamInStep()
+        {
+            // The struct's short starts at offset 3 and is padded forward, not back over the third byte.
+            var command = new Command(1);
+            command.WriteUint8(1);
+            command.WriteUint8(2);
+            command.WriteUint8(3);
+            command.WriteObject(new UserClientInfoV2 { gameKind = 37, type = UserClientType.UNITY, variation = 4, version = "1.0.2", macAddress = "00-11-22-33-44-55" });
+            var copy = new Command();
+            copy.Deserialize(new System.IO.MemoryStream(Serialize(command)));
+            Assert.Equal(new byte[] { 1, 2, 3 }, new[] { copy.ReadUint8(), copy.ReadUint8(), copy.ReadUint8() });
+            var info = copy.ReadObject<UserClientInfoV2>();
+            Assert.Equal(new object[] { (short)37, UserClientType.UNITY, (byte)4, "1.0.2", "00-11-22-33-44-55" },
+                new object[] { info.gameKind, info.type, info.variation, info.version, info.macAddress });
+
+            // Eight Big5 characters take 16 bytes, more than the 15-byte nickname field.
+            Assert.Throws<SerializationException>(() => new Command(1).WriteObject(new UserName("麻將大師麻將大師", new AccountId(42))));
+
+            var stream = new System.IO.MemoryStream();
+            Serializer.Serialize(stream, "你好ab".ToCharArray(), StringType.WIDE);
+            Serializer.Serialize(stream, 271828u);
+            stream.Position = 0;
+            var chars = new char[4];
+            uint next = 0;
+            Serializer.Deserialize(stream, ref chars, StringType.WIDE);
+            Serializer.Deserialize(stream, ref next);
+            Assert.Equal(new object[] { "你好ab", 271828u }, new object[] { new string(chars), next });
+        }
+
+        [Fact]
+        public void JsonlizationWritesAndFillsNullMembers()
+        {
+            Assert.Equal("{\"exi\":true,\"em\":null}", Jsonlization.Jsonlize(new ScratchCardWebPrizeAgreement { exchangeIcoin = true, email = null }));
+
+            var agreement = new ScratchCardWebPrizeAgreement { email = null };
+            Jsonlization.Dejsonlize("{\"exi\":true,\"em\":\"a@b.tw\"}", ref agreement);
+            var permit = new ScratchCardClaimNextPermission { info = null };
+            Jsonlization.Dejsonlize("{\"result\":1,\"info\":{\"ft\":\"YES\",\"hm\":\"hi\",\"tc\":3}}", ref permit);
+            Assert.Equal(new object[] { true, "a@b.tw", 1, "YES", "hi", 3u },
+                new object[] { agreement.exchangeIcoin, agreement.email, permit.result, permit.info.firstVisit, permit.info.hintMessage, permit.info.totalCards });
         }
 
         [Fact]

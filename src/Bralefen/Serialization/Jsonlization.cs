@@ -28,6 +28,20 @@ namespace Bralefen.Serialization
         /// </summary>
         public static void Jsonlize<T>(JSONObject jsonObject, string name, T value)
         {
+            // A null value is written as a JSON null.
+            if (null == value)
+            {
+                if (name.Length == 0)
+                {
+                    jsonObject.Add(new JSONObject());
+                }
+                else
+                {
+                    jsonObject.AddField(name, new JSONObject());
+                }
+                return;
+            }
+
             Type type = value.GetType();
 
             // Matches any generic type named "List`1", not just System.Collections.Generic.List,
@@ -90,8 +104,16 @@ namespace Bralefen.Serialization
 
         public static void Jsonlize(JSONObject jsonObject, string name, uint value)
         {
-            // Values above int.MaxValue wrap to negative numbers in this cast.
-            Jsonlize(jsonObject, name, (int)value);
+            // Written as a number object of its own, so values above int.MaxValue keep their value.
+            JSONObject number = new JSONObject(JSONObject.Type.NUMBER) { n = value };
+            if (name.Length == 0)
+            {
+                jsonObject.Add(number);
+            }
+            else
+            {
+                jsonObject.AddField(name, number);
+            }
         }
 
         public static void Jsonlize(JSONObject jsonObject, string name, float value)
@@ -124,13 +146,16 @@ namespace Bralefen.Serialization
             }
         }
 
-        /// <summary>
-        /// Unlike the other overloads, this one always adds with the name, even when the name is
-        /// empty.
-        /// </summary>
         public static void Jsonlize(JSONObject jsonObject, string name, string value)
         {
-            jsonObject.AddField(name, value);
+            if (name.Length == 0)
+            {
+                jsonObject.Add(new JSONObject(JSONObject.Type.STRING) { str = value });
+            }
+            else
+            {
+                jsonObject.AddField(name, value);
+            }
         }
 
         /// <summary>
@@ -166,9 +191,15 @@ namespace Bralefen.Serialization
         private static void JsonlizeList<T>(JSONObject jsonObject, string name, List<T> values)
         {
             JSONObject arrayObject = new JSONObject(JSONObject.Type.ARRAY);
-            // The array is always added under the name, including when the list itself is an array
-            // element.
-            jsonObject.AddField(name, arrayObject);
+            // A list that is itself an array element is added without a key.
+            if (name.Length == 0)
+            {
+                jsonObject.Add(arrayObject);
+            }
+            else
+            {
+                jsonObject.AddField(name, arrayObject);
+            }
             foreach (T value in values)
             {
                 Jsonlize(arrayObject, string.Empty, value);
@@ -308,7 +339,12 @@ namespace Bralefen.Serialization
                 {
                     object convertedValue = Convert.ChangeType(ReflectionHelper.GetField(value, pair.name), pair.type);
                     // convertedValue is object, so the runtime type of the current member value
-                    // decides which overload runs; a null member value fails here.
+                    // decides which overload runs; a null member is first built from its declared
+                    // type.
+                    if (null == convertedValue)
+                    {
+                        convertedValue = (typeof(string) == pair.type) ? string.Empty : Activator.CreateInstance(pair.type);
+                    }
                     Dejsonlize(jsonField, ref convertedValue);
                     ReflectionHelper.SetField(value, pair.name, convertedValue);
                 }

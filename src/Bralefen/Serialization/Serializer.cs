@@ -184,14 +184,14 @@ namespace Bralefen.Serialization
         }
 
         /// <summary>
-        /// Fixed-width field. The string must fit in length, and the rest is padded with zero
-        /// bytes up to length bytes, the width the reader takes, so for example "ab" with length 5
-        /// under CHAR_ARRAY writes 2 bytes of text and 3 zero bytes.
+        /// Fixed-width field. The encoded string must fit in length bytes, and the rest is padded
+        /// with zero bytes up to length bytes, the width the reader takes, so for example "ab"
+        /// with length 5 under CHAR_ARRAY writes 2 bytes of text and 3 zero bytes.
         /// </summary>
         public static void Serialize(Stream stream, string value, StringType stringType, short length)
         {
             CheckValueIsNotNull(value);
-            CheckStringLength(value, length);
+            CheckStringLength(EncodeString(value, stringType).Length, length);
             long start = stream.Position;
             SerializeString(stream, value, stringType);
             long written = stream.Position - start;
@@ -578,14 +578,18 @@ namespace Bralefen.Serialization
         }
 
         /// <summary>
-        /// The length of the array passed in sets how many bytes are read, so the caller must
-        /// pre-size it.
+        /// The length of the array passed in sets how many bytes are read (twice as many for WIDE),
+        /// so the caller must pre-size it.
         /// </summary>
         public static void Deserialize(Stream stream, ref char[] value, StringType stringType)
         {
             CheckValueIsNotNull(value);
 
             short length = (short)value.Length;
+            if (StringType.WIDE == stringType)
+            {
+                length *= 2;
+            }
             string result = string.Empty;
             DeserializeString(stream, ref result, length, stringType);
             value = result.ToCharArray();
@@ -597,7 +601,7 @@ namespace Bralefen.Serialization
             CheckValueIsNotNull(value);
             DeserializeString(stream, ref value, length, stringType);
             // The length is checked after decoding, in characters.
-            CheckStringLength(value, length);
+            CheckStringLength(value.Length, length);
 
             /* 把字串結束後的部分拿掉 */
             int end = value.IndexOf('\0');
@@ -808,7 +812,7 @@ namespace Bralefen.Serialization
             for (int i = 0; i < count; ++i)
             {
                 // Existing list items are reused and overwritten in place, and the list is grown
-                // when the count read exceeds it. Surplus old items are left in place.
+                // when the count read exceeds it. Surplus old items are removed after the loop.
                 if (i >= fieldData.Count)
                 {
                     object elm = (typeof(string) == elementType) ? string.Empty : Activator.CreateInstance(elementType);
@@ -822,6 +826,10 @@ namespace Bralefen.Serialization
                 }
                 DeserializeValue(stream, ref tmpValue, pair.stringType);
                 fieldData[i] = tmpValue;
+            }
+            while (fieldData.Count > count)
+            {
+                fieldData.RemoveAt(fieldData.Count - 1);
             }
             ReflectionHelper.SetField(value, pair.name, fieldData);
         }
@@ -889,9 +897,9 @@ namespace Bralefen.Serialization
             }
         }
 
-        private static void CheckStringLength(string value, int maxLength)
+        private static void CheckStringLength(int valueLength, int maxLength)
         {
-            if (maxLength < value.Length)
+            if (maxLength < valueLength)
             {
                 string text = "[SerializationException] 字串長度過長!";
                 throw new SerializationException(text);
@@ -901,7 +909,7 @@ namespace Bralefen.Serialization
         /// <summary>
         /// Skips padding so that a field of SizeOfType bytes lies within one aligned block of the
         /// smallest power of two up to 4 that fits it. Example: at offset 3 an Int16 spans bytes 3
-        /// and 4, which cross a 2-byte block, so alignment becomes 4, the padding is 1 and the
+        /// and 4, which cross a 2-byte block, so alignment becomes 2, the padding is 1 and the
         /// field starts aligned. The stream is moved forward without writing, so it must be
         /// seekable.
         /// </summary>
@@ -924,7 +932,7 @@ namespace Bralefen.Serialization
                     break;
                 }
                 alignment *= 2;
-                padding = alignment - off;
+                padding = (alignment - off % alignment) % alignment;
             }
 
             stream.Position += padding;
