@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Bralefen.Common;
+using Bralefen.Protocols;
 using Bralefen.Serialization;
 using Bralefen.Types;
 using Bralefen.User.Message;
@@ -95,6 +96,38 @@ namespace Bralefen.Tests
             receiver.AssignTo(rebuilt);
             Assert.Equal(items, rebuilt);
             Assert.Equal("尾巴", receiver.GetExtends().nickname);
+            Assert.All(pieces, p => Assert.True(p.contentLength < 1024));
+
+            // A short sequence after it sends only its own bytes, and is appended to a longer list.
+            var one = new List<AccountId> { new AccountId(5) };
+            var fresh = new List<Command>();
+            new SequenceCommandSender<AccountId, UserName>(fresh.Add, 40).Send(one, new UserName());
+            pieces.Clear();
+            sender.Send(one, new UserName());
+            Assert.Equal(fresh[0].contentLength, pieces[0].contentLength);
+            pieces[0].ResetContentPosition();
+            Assert.True(receiver.Receive(pieces[0]));
+            receiver.AssignTo(rebuilt);
+            Assert.Equal(601, rebuilt.Count);
+        }
+
+        [Fact]
+        public void IdsCompareWithNullAndHashByValue()
+        {
+            AccountId account = null;
+            ChannelId channel = null;
+            ReleaseVersion version = null;
+            Assert.True(account == null && channel == null && version == null);
+            Assert.True(new AccountId(1) != null && new ChannelId() != null && new ReleaseVersion() != null);
+
+            var keys = new HashSet<object> { new ChannelId(ChannelType.UNDEF_CHANNEL, 3), ThemeId.INVALID, new AccountId(uint.MaxValue) };
+            Assert.True(keys.Contains(new ChannelId(ChannelType.UNDEF_CHANNEL, 3)) && keys.Contains(new ThemeId()));
+        }
+
+        [Fact]
+        public void AppStoreCodesFallInTheirRange()
+        {
+            Assert.InRange(111, (int)FinanceUserToServiceCommandType.APP_STORE_MIN, (int)FinanceUserToServiceCommandType.APP_STORE_MAX);
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace Bralefen
 		public void AssignTo(List<Item> items)
 		{
 			// Appends to the caller's list; existing contents are kept.
-			items.Capacity = m_items.Count;
+			items.Capacity = items.Count + m_items.Count;
 			items.AddRange(m_items);
 		}
 		public Extends GetExtends()

@@ -101,6 +101,7 @@ namespace Bralefen
 					// 넘칠 경우 추가하기 전으로 되돌리고, 일단 전송한다.
 					// 일단 내용은 보내고, 나서, 추가하기 전으로 되돌아가서 새롭게 조각을 만들어준다.
 					m_buffer.Position = saveWritePosition;
+					m_buffer.SetLength(saveWritePosition);
 					SendPiece(false);
 					AddFirstItemInPiece(item);
 				}
@@ -173,6 +174,7 @@ namespace Bralefen
 				else
 				{
 					m_buffer.Position = saveWritePosition;
+					m_buffer.SetLength(saveWritePosition);
 				}
 
 				// 전송
@@ -185,6 +187,7 @@ namespace Bralefen
 				// ToArray takes the whole buffer regardless of position, so the buffer holds the
 				// piece's bytes from offset 0.
 				m_sendCommand(new Command(m_sendingCommand, m_buffer.ToArray()));
+				m_buffer.SetLength(0);
 				m_itemCount = 0;
 				m_writtenLength = 0;
 
@@ -225,6 +228,7 @@ namespace Bralefen
 			Serializer.Serialize(m_buffer, header);
 			Serializer.Serialize(m_buffer, m_extends);
 			m_sendCommand(new Command(m_sendingCommand, m_buffer.ToArray()));
+			m_buffer.SetLength(0);
 		}
 		// Fields
         private CommandSenderDelegate m_sendCommand;

@@ -62,7 +62,7 @@ namespace Bralefen.Protocols {
         SCC_MIN = 80,
         SCC_MAX = 87,
         APP_STORE_MIN = 96,
-        APP_STORE_MAX = 11,
+        APP_STORE_MAX = 111,
         TREASURE_CHEST_MIN = 128,
         /// <summary>
         /// Chest requests 128 to 137 have the same numbers as their matching acknowledgements in

@@ -236,7 +236,7 @@ namespace Bralefen.Types
 
         public static bool operator ==(ChannelId lhs, ChannelId rhs)
         {
-            return lhs.id == rhs.id && lhs.type == rhs.type;
+            return ((object)lhs == null) ? ((object)rhs == null) : lhs.Equals(rhs);
         }
 
         public static bool operator !=(ChannelId lhs, ChannelId rhs)
@@ -259,12 +259,13 @@ namespace Bralefen.Types
         // 1. override from object
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            ChannelId other = obj as ChannelId;
+            return (object)other != null && id == other.id && type == other.type;
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(type, id);
         }
 
         // 2. ISerializable interface

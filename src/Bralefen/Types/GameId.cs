@@ -47,17 +47,16 @@ namespace Bralefen.Types
         }
 
         /// <summary>
-        /// Both operands are dereferenced, so comparing with null through == throws
-        /// NullReferenceException.
+        /// Compares ids; null equals only null.
         /// </summary>
         public static bool operator ==(GameId a, GameId b)
         {
-            return (a.id == b.id);
+            return ((object)a == null) ? ((object)b == null) : a.Equals(b);
         }
 
         public static bool operator !=(GameId a, GameId b)
         {
-            return (a.id != b.id);
+            return !(a == b);
         }
         #endregion
     }

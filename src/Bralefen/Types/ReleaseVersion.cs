@@ -29,9 +29,7 @@ namespace Bralefen.Types
         /// </summary>
         public static bool operator ==(ReleaseVersion lhs, ReleaseVersion rhs)
         {
-            return (lhs.country == rhs.country) &&
-                   (lhs.phase == rhs.phase) &&
-                   (lhs.number == rhs.number);
+            return ((object)lhs == null) ? ((object)rhs == null) : lhs.Equals(rhs);
         }
 
         public static bool operator !=(ReleaseVersion lhs, ReleaseVersion rhs)
@@ -65,12 +63,15 @@ namespace Bralefen.Types
         // override from object
         public override bool Equals(object obj)
         {
-            return base.Equals(obj);
+            ReleaseVersion other = obj as ReleaseVersion;
+            return (object)other != null && (country == other.country) &&
+                   (phase == other.phase) &&
+                   (number == other.number);
         }
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(country, phase, number);
         }
 
         /// <summary>

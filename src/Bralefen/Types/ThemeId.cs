@@ -42,9 +42,7 @@ namespace Bralefen.Types
         #region Override
         public override int GetHashCode()
         {
-            // Convert.ToInt32 throws OverflowException for ids above int.MaxValue, INVALID
-            // included.
-            return Convert.ToInt32(id);
+            return id.GetHashCode();
         }
 
         public override bool Equals(object obj)
@@ -59,17 +57,16 @@ namespace Bralefen.Types
         }
 
         /// <summary>
-        /// Both operands are dereferenced, so comparing with null through == throws
-        /// NullReferenceException.
+        /// Compares ids; null equals only null.
         /// </summary>
         public static bool operator==(ThemeId a, ThemeId b)
         {
-            return (a.id == b.id);
+            return ((object)a == null) ? ((object)b == null) : a.Equals(b);
         }
 
         public static bool operator !=(ThemeId a, ThemeId b)
         {
-            return (a.id != b.id);
+            return !(a == b);
         }
         #endregion
     }
