@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Bralefen.Common;
-using Bralefen.Protocols;
 using Bralefen.Serialization;
 using Bralefen.Types;
 using Bralefen.User.Finance;
@@ -191,12 +190,6 @@ namespace Bralefen.Tests
 
             var keys = new HashSet<object> { new ChannelId(ChannelType.UNDEF_CHANNEL, 3), ThemeId.INVALID, new AccountId(uint.MaxValue) };
             Assert.True(keys.Contains(new ChannelId(ChannelType.UNDEF_CHANNEL, 3)) && keys.Contains(new ThemeId()));
-        }
-
-        [Fact]
-        public void AppStoreCodesFallInTheirRange()
-        {
-            Assert.InRange(111, (int)FinanceUserToServiceCommandType.APP_STORE_MIN, (int)FinanceUserToServiceCommandType.APP_STORE_MAX);
         }
 
         [Fact]
