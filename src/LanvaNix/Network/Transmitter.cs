@@ -498,18 +498,18 @@ namespace LanvaNix.Network
     {
       get
       {
-        bool blockingState = false;
+        bool disconnected = false;
         try {
           if (m_socket.Poll(0, SelectMode.SelectRead)) {
             byte[] buffer = new byte[1];
             if (m_socket.Receive(buffer, SocketFlags.Peek) == 0) {
-              blockingState = true;
+              disconnected = true;
             }
           }
         } catch (SocketException e) {
-          blockingState = (e.ErrorCode != 10035/*WSAEWOULDBLOCK*/);
+          disconnected = (e.ErrorCode != 10035/*WSAEWOULDBLOCK*/);
         }
-        return !blockingState;
+        return !disconnected;
       }
     }
   }
