@@ -103,7 +103,7 @@ namespace LanvaNix.Network
         return IgsStatus.IGS_FAILED;
       }
 
-      loginPermissionData.version = 17;
+      loginPermissionData.version = LegacyProtocol.PROTOCOL_VERSION;
       if (minorVersion > 0) {
         loginPermissionData.permission = (byte)minorVersion;
       }
@@ -238,11 +238,11 @@ namespace LanvaNix.Network
 
       m_disconnectStatus = DISCONNECT_STATUS.CONNECTED;
 
-      if (2 <= (byte)transStatus) {
+      if (TRANSMIT_STATUS.LOGIN <= transStatus) {
         ReceivePacket();
         StatusProcess();
 
-        if (6 > (byte)transStatus) {
+        if (TRANSMIT_STATUS.DISCONNECT > transStatus) {
           TimerProcess();
         }
       }
@@ -476,7 +476,7 @@ namespace LanvaNix.Network
 
     public void Disconnect()
     {
-      if (2 <= (byte)transStatus && (byte)transStatus <= 5) {
+      if (TRANSMIT_STATUS.LOGIN <= transStatus && transStatus <= TRANSMIT_STATUS.READY) {
         m_shutdown = true;
         transStatus = TRANSMIT_STATUS.DISCONNECT;
       }
@@ -507,7 +507,7 @@ namespace LanvaNix.Network
             }
           }
         } catch (SocketException e) {
-          disconnected = (e.ErrorCode != 10035/*WSAEWOULDBLOCK*/);
+          disconnected = (e.ErrorCode != (int)SocketError.WouldBlock);
         }
         return !disconnected;
       }
