@@ -281,7 +281,7 @@ namespace LanvaNix
                     LoginPermissionData permissionData = command.ReadObject<LoginPermissionData>();
                     // Permission 1 counts as accepted. Any other value is cast directly to
                     // AccessDenyReason and reported as a denial.
-                    if (permissionData.permission == 1)
+                    if (permissionData.permission == (byte)PERMISSION_TYPE.OK)
                     {
                         // The transmitter's permission data is sent back before the event is
                         // raised, so a handler that disconnects cannot cut this command off.

@@ -19,7 +19,7 @@ namespace LanvaNix.Protocols
     {
       info.AddValue<int>(() => comeFromNo);
       info.AddValue<byte>(() => type);
-      info.AddValue<string>(() => result, StringType.NARROW, 67);
+      info.AddValue<string>(() => result, StringType.NARROW, (short)ConstValue.NM_ENCODE_RESULT_SIZE);
     }
   }
 }
