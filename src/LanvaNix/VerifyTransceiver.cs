@@ -62,8 +62,8 @@ namespace LanvaNix
 			
 			// The modulo keeps the index inside the two endpoints, and adding m_connectIndex moves
 			// to the other one on the next try.
-			uint retry = (m_randomIndex + m_connectIndex) % MAX_CONNECT_IPENDPOINT;
-			IPEndPoint endPoint = m_connectIps[retry];
+			uint endPointIndex = (m_randomIndex + m_connectIndex) % MAX_CONNECT_IPENDPOINT;
+			IPEndPoint endPoint = m_connectIps[endPointIndex];
 			Solrotix.Tracer.WriteInfo(string.Format("Connecting {0}...", endPoint.ToString()));
 			// The counter goes up before connecting, so a failed attempt still uses up that
 			// endpoint.
