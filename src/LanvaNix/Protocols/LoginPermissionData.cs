@@ -54,7 +54,7 @@ namespace LanvaNix.Protocols
 		/// </summary>
 		public LoginPermissionData Clone()
 		{
-			var data = new LoginPermissionData()
+			return new LoginPermissionData()
 			{
 				version = this.version,
 				userName = this.userName,
@@ -64,8 +64,6 @@ namespace LanvaNix.Protocols
 				clientId = this.clientId,
 				permission = this.permission
 			};
-
-			return data;
 		}
 	}
 }
