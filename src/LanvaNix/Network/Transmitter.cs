@@ -103,7 +103,7 @@ namespace LanvaNix.Network
         return IgsStatus.IGS_FAILED;
       }
 
-      loginPermissionData.version = 17;
+      loginPermissionData.version = LegacyProtocol.PROTOCOL_VERSION;
       if (minorVersion > 0) {
         loginPermissionData.permission = (byte)minorVersion;
       }
@@ -238,11 +238,11 @@ namespace LanvaNix.Network
 
       m_disconnectStatus = DISCONNECT_STATUS.CONNECTED;
 
-      if (2 <= (byte)transStatus) {
+      if (TRANSMIT_STATUS.LOGIN <= transStatus) {
         ReceivePacket();
         StatusProcess();
 
-        if (6 > (byte)transStatus) {
+        if (TRANSMIT_STATUS.DISCONNECT > transStatus) {
           TimerProcess();
         }
       }
@@ -476,7 +476,7 @@ namespace LanvaNix.Network
 
     public void Disconnect()
     {
-      if (2 <= (byte)transStatus && (byte)transStatus <= 5) {
+      if (TRANSMIT_STATUS.LOGIN <= transStatus && transStatus <= TRANSMIT_STATUS.READY) {
         m_shutdown = true;
         transStatus = TRANSMIT_STATUS.DISCONNECT;
       }
@@ -498,18 +498,18 @@ namespace LanvaNix.Network
     {
       get
       {
-        bool blockingState = false;
+        bool disconnected = false;
         try {
           if (m_socket.Poll(0, SelectMode.SelectRead)) {
             byte[] buffer = new byte[1];
             if (m_socket.Receive(buffer, SocketFlags.Peek) == 0) {
-              blockingState = true;
+              disconnected = true;
             }
           }
         } catch (SocketException e) {
-          blockingState = (e.ErrorCode != 10035/*WSAEWOULDBLOCK*/);
+          disconnected = (e.ErrorCode != (int)SocketError.WouldBlock);
         }
-        return !blockingState;
+        return !disconnected;
       }
     }
   }
