@@ -24,8 +24,8 @@ namespace Solrotix {
 			get {
 				// Wraps the same way as the constructor; negative once expired, giving a past
 				// deadline.
-				var secondsLeft = expireTime - Environment.TickCount;
-				var ts = TimeSpan.FromMilliseconds(secondsLeft);
+				var millisecondsLeft = expireTime - Environment.TickCount;
+				var ts = TimeSpan.FromMilliseconds(millisecondsLeft);
 				return DateTime.Now + ts;
 			}
 		}
