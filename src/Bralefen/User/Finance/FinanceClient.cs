@@ -597,7 +597,7 @@ namespace Bralefen.User.Finance
             {
                 Command command = new Command(
                     (byte)FinanceUserToServiceCommandType.LISTENER_READY_MODE,
-                    (object)this.m_autoGetMode
+                    this.m_autoGetMode
                 );
                 this.m_serviceClient.SendCommand(command);
             }
@@ -807,7 +807,7 @@ namespace Bralefen.User.Finance
                     {
                         // The coin amount is synced to the service before the receipt is shown, in
                         // this mode and in the ICOIN case below.
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, (object)itemData.itemAmount);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, itemData.itemAmount);
                         this.m_serviceClient.SendCommand(command);
                         this.SendShowReceiptEventToView(0, 0, 0, 1, (int)itemData.itemAmount, icoinQuantity, 0, this.financeModel.DataMap);
                     }
@@ -816,7 +816,7 @@ namespace Bralefen.User.Finance
                 {
                     if (itemPrize.isMoney)
                     {
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, (object)itemData.itemAmount);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, itemData.itemAmount);
                         this.m_serviceClient.SendCommand(command);
                         this.SendShowReceiptEventToView(0, 0, 0, 1, (int)itemData.itemAmount, icoinQuantity, 0, this.financeModel.DataMap);
                     }
@@ -1082,7 +1082,7 @@ namespace Bralefen.User.Finance
                         // The stored type is used up by this single request.
                         m_hasNotYetItemType = HasNotGottenPrizeItemType.NO_ITEM; /* sending request until once, and then resetting hasType value */
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.QUERY_PRIZES, (object)(byte)hasType);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.QUERY_PRIZES, (byte)hasType);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1114,7 +1114,7 @@ namespace Bralefen.User.Finance
                             request.prizeIdList[i] = selectItems[i];
                         }
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.REQUEST_GET_PRIZEITEMS, (object)request);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.REQUEST_GET_PRIZEITEMS, request);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1141,7 +1141,7 @@ namespace Bralefen.User.Finance
 
                         this.RemoveItemCompeleteEvent();
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.REMOVE_PRIZES, (object)request);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.REMOVE_PRIZES, request);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }

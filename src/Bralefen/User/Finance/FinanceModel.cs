@@ -205,7 +205,7 @@ namespace Bralefen.User.Finance
 			int itemAmount = GetItemAmount( type );
 			for ( int i = 0; i < itemAmount; ++i )
 			{
-				if ( ( long )index == GetItemIndexNumber( type, i ) )
+				if ( index == GetItemIndexNumber( type, i ) )
 				{
 					return i;
 				}
