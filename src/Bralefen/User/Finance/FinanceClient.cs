@@ -450,7 +450,7 @@ namespace Bralefen.User.Finance
                 {
                     // Page numbers start at 1 and hold 7 items each. For example, queue index 13
                     // gives 1 + 13/7 = page 2.
-                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / 7);
+                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / FinanceProtocol.PAGE_ITEM_MAX);
                 }
             }
             else if (this.m_serverTime > itemData.getDeadline && prizeItem.deadlineType == 1)
@@ -493,7 +493,7 @@ namespace Bralefen.User.Finance
 
                     if (-1 != queueIdx)
                     {
-                        this.AddItemEvent(PageType.NOT_YET, 1 + queueIdx / 7);
+                        this.AddItemEvent(PageType.NOT_YET, 1 + queueIdx / FinanceProtocol.PAGE_ITEM_MAX);
                     }
                 }
             }
@@ -780,7 +780,7 @@ namespace Bralefen.User.Finance
                 int queueIdx = this.financeModel.GetItemQueueIndex(PageType.ALREADY, this.m_selectedItemNumber[0]);
                 if (-1 != queueIdx)
                 {
-                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / 7);
+                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / FinanceProtocol.PAGE_ITEM_MAX);
                 }
 
                 // The automatic path always reports a single item, so its total is that item's

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Bralefen.Protocols;
 
 namespace Bralefen.User.Finance
 {
@@ -62,11 +63,11 @@ namespace Bralefen.User.Finance
 			int itemAmount = GetItemAmount( pageType );
 
 			// Calculate range
-			int startofPageRange = ( pageNumber - 1 ) * 7;
+			int startofPageRange = ( pageNumber - 1 ) * FinanceProtocol.PAGE_ITEM_MAX;
 			// Pages hold seven rows and are 1-based, so page 2 covers positions 7 to 13; with 10
 			// items the end is clamped to 9.
-			int endofPageRange = pageNumber * 7 - 1;
-			if ( pageNumber * 7 > itemAmount ) { endofPageRange = itemAmount - 1; }
+			int endofPageRange = pageNumber * FinanceProtocol.PAGE_ITEM_MAX - 1;
+			if ( pageNumber * FinanceProtocol.PAGE_ITEM_MAX > itemAmount ) { endofPageRange = itemAmount - 1; }
 			#endregion
 
 			// Page numbers below 1 give a negative start and yield an empty list.
