@@ -158,7 +158,7 @@ namespace Bralefen.User.Finance
                 return;
             }
 
-            if (80 <= (byte)commandType && (byte)commandType <= 87)
+            if (FinanceServiceToUserCommandType.SCC_MIN <= commandType && commandType <= FinanceServiceToUserCommandType.SCC_MAX)
             {
                 return;
             }
@@ -168,7 +168,7 @@ namespace Bralefen.User.Finance
                 return;
             }
 
-            if (128 <= (byte)commandType && (byte)commandType <= 159)
+            if (FinanceServiceToUserCommandType.TREASURE_CHEST_MIN <= commandType && commandType <= FinanceServiceToUserCommandType.TREASURE_CHEST_MAX)
             {
                 return;
             }
