@@ -1263,12 +1263,12 @@ namespace Bralefen.User.Finance
                 return;
             }
 
-            bool didAssign = false;
+            bool scanDone = false;
             int lastIndex = 0;
 
             do
             {
-                didAssign = true;
+                scanDone = true;
                 for (int i = lastIndex; i < this.m_prizesItemList.Count; i++)
                 {
                     var item = this.m_prizesItemList[i];
@@ -1286,12 +1286,12 @@ namespace Bralefen.User.Finance
                         // lastIndex is not advanced and the next item has moved into this
                         // position.
                         this.m_prizesItemList.RemoveAt(i);
-                        didAssign = false;
+                        scanDone = false;
                         break;
                     }
                     ++lastIndex;
                 }
-            } while (didAssign == false);
+            } while (scanDone == false);
 
             this.VitemDataReadyEvent();
             ShowReceiptResult();
