@@ -52,7 +52,7 @@ namespace Bralefen.User.Finance
         /// False after a timeout, which blocks automatic claims. Any handled server command sets it
         /// back to true.
         /// </summary>
-        private bool m_isClientCancelRequestInitiatively = true;
+        private bool m_canClientSendRequestInitiatively = true;
 
         private IServiceClientForUser m_serviceClient;
         private bool m_isReady;
@@ -176,7 +176,7 @@ namespace Bralefen.User.Finance
             // Any handled reply counts as a response. It stops the 30 second timer and allows
             // automatic claims again after a timeout.
             m_sendReqStartTime = DateTime.MinValue;
-            this.m_isClientCancelRequestInitiatively = true;
+            this.m_canClientSendRequestInitiatively = true;
 
             switch ((FinanceServiceToUserCommandType)command.type)
             {
@@ -969,13 +969,13 @@ namespace Bralefen.User.Finance
                     this.m_isRequestSendByPlayer = false;
                     this.ShowReceiptIntuitively(false);
                     SendReqPacket(SendRequestType.SEND_REQ_LOSS_REQ, null);
-                    this.m_isClientCancelRequestInitiatively = false;
+                    this.m_canClientSendRequestInitiatively = false;
                 }
                 // 1.Client 主動送出領取要求後到領取結果送出期間，不執行主動領取
                 // 2.每次要求領取完成後都判斷是否需要送出領取要求
                 // 3.主動送出領取要求後，伺服器來電卻未收到回應狀況時， client重送出領取要求
                 // 4.當找不到NotYet Item樹則不執行自動領取
-                else if (this.m_isClientCancelRequestInitiatively)
+                else if (this.m_canClientSendRequestInitiatively)
                 {
                     // An automatic claim starts only when no claim is in flight, the first data
                     // has finished, and no player request is pending.
