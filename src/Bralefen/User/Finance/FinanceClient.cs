@@ -956,7 +956,7 @@ namespace Bralefen.User.Finance
             }
             else
             {
-                if (!this.CanSendReqToServer())
+                if (!this.IsRequestWithinTimeout())
                 {
                     Tracer.WriteWarn("Client 送出命令要求超過30秒沒收到。");
                     Tracer.WriteInfo(" m_isClientSendRequestInitiatively = " + this.m_isClientSendRequestInitiatively);
@@ -1232,7 +1232,7 @@ namespace Bralefen.User.Finance
         /// 判斷送出要求至伺服器後時間差有沒有超過30秒
         /// </summary>
         /// <returns></returns>
-        private bool CanSendReqToServer()
+        private bool IsRequestWithinTimeout()
         {
             if (DateTime.MinValue != this.m_sendReqStartTime)  // 請求時間非預設值表示請求開始了
             {
