@@ -52,7 +52,7 @@ namespace Bralefen.User.Finance
         /// False after a timeout, which blocks automatic claims. Any handled server command sets it
         /// back to true.
         /// </summary>
-        private bool m_isClientCancelRequestInitiatively = true;
+        private bool m_canClientSendRequestInitiatively = true;
 
         private IServiceClientForUser m_serviceClient;
         private bool m_isReady;
@@ -158,7 +158,7 @@ namespace Bralefen.User.Finance
                 return;
             }
 
-            if (80 <= (byte)commandType && (byte)commandType <= 87)
+            if (FinanceServiceToUserCommandType.SCC_MIN <= commandType && commandType <= FinanceServiceToUserCommandType.SCC_MAX)
             {
                 return;
             }
@@ -168,7 +168,7 @@ namespace Bralefen.User.Finance
                 return;
             }
 
-            if (128 <= (byte)commandType && (byte)commandType <= 159)
+            if (FinanceServiceToUserCommandType.TREASURE_CHEST_MIN <= commandType && commandType <= FinanceServiceToUserCommandType.TREASURE_CHEST_MAX)
             {
                 return;
             }
@@ -176,7 +176,7 @@ namespace Bralefen.User.Finance
             // Any handled reply counts as a response. It stops the 30 second timer and allows
             // automatic claims again after a timeout.
             m_sendReqStartTime = DateTime.MinValue;
-            this.m_isClientCancelRequestInitiatively = true;
+            this.m_canClientSendRequestInitiatively = true;
 
             switch ((FinanceServiceToUserCommandType)command.type)
             {
@@ -450,7 +450,7 @@ namespace Bralefen.User.Finance
                 {
                     // Page numbers start at 1 and hold 7 items each. For example, queue index 13
                     // gives 1 + 13/7 = page 2.
-                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / 7);
+                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / FinanceProtocol.PAGE_ITEM_MAX);
                 }
             }
             else if (this.m_serverTime > itemData.getDeadline && prizeItem.deadlineType == 1)
@@ -493,7 +493,7 @@ namespace Bralefen.User.Finance
 
                     if (-1 != queueIdx)
                     {
-                        this.AddItemEvent(PageType.NOT_YET, 1 + queueIdx / 7);
+                        this.AddItemEvent(PageType.NOT_YET, 1 + queueIdx / FinanceProtocol.PAGE_ITEM_MAX);
                     }
                 }
             }
@@ -597,7 +597,7 @@ namespace Bralefen.User.Finance
             {
                 Command command = new Command(
                     (byte)FinanceUserToServiceCommandType.LISTENER_READY_MODE,
-                    (object)this.m_autoGetMode
+                    this.m_autoGetMode
                 );
                 this.m_serviceClient.SendCommand(command);
             }
@@ -780,7 +780,7 @@ namespace Bralefen.User.Finance
                 int queueIdx = this.financeModel.GetItemQueueIndex(PageType.ALREADY, this.m_selectedItemNumber[0]);
                 if (-1 != queueIdx)
                 {
-                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / 7);
+                    this.AddItemEvent(PageType.ALREADY, 1 + queueIdx / FinanceProtocol.PAGE_ITEM_MAX);
                 }
 
                 // The automatic path always reports a single item, so its total is that item's
@@ -807,7 +807,7 @@ namespace Bralefen.User.Finance
                     {
                         // The coin amount is synced to the service before the receipt is shown, in
                         // this mode and in the ICOIN case below.
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, (object)itemData.itemAmount);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, itemData.itemAmount);
                         this.m_serviceClient.SendCommand(command);
                         this.SendShowReceiptEventToView(0, 0, 0, 1, (int)itemData.itemAmount, icoinQuantity, 0, this.financeModel.DataMap);
                     }
@@ -816,7 +816,7 @@ namespace Bralefen.User.Finance
                 {
                     if (itemPrize.isMoney)
                     {
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, (object)itemData.itemAmount);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.GET_ICOIN_RESULT_ACK, itemData.itemAmount);
                         this.m_serviceClient.SendCommand(command);
                         this.SendShowReceiptEventToView(0, 0, 0, 1, (int)itemData.itemAmount, icoinQuantity, 0, this.financeModel.DataMap);
                     }
@@ -956,7 +956,7 @@ namespace Bralefen.User.Finance
             }
             else
             {
-                if (!this.CanSendReqToServer())
+                if (!this.IsRequestWithinTimeout())
                 {
                     Tracer.WriteWarn("Client 送出命令要求超過30秒沒收到。");
                     Tracer.WriteInfo(" m_isClientSendRequestInitiatively = " + this.m_isClientSendRequestInitiatively);
@@ -969,13 +969,13 @@ namespace Bralefen.User.Finance
                     this.m_isRequestSendByPlayer = false;
                     this.ShowReceiptIntuitively(false);
                     SendReqPacket(SendRequestType.SEND_REQ_LOSS_REQ, null);
-                    this.m_isClientCancelRequestInitiatively = false;
+                    this.m_canClientSendRequestInitiatively = false;
                 }
                 // 1.Client 主動送出領取要求後到領取結果送出期間，不執行主動領取
                 // 2.每次要求領取完成後都判斷是否需要送出領取要求
                 // 3.主動送出領取要求後，伺服器來電卻未收到回應狀況時， client重送出領取要求
                 // 4.當找不到NotYet Item樹則不執行自動領取
-                else if (this.m_isClientCancelRequestInitiatively)
+                else if (this.m_canClientSendRequestInitiatively)
                 {
                     // An automatic claim starts only when no claim is in flight, the first data
                     // has finished, and no player request is pending.
@@ -1082,7 +1082,7 @@ namespace Bralefen.User.Finance
                         // The stored type is used up by this single request.
                         m_hasNotYetItemType = HasNotGottenPrizeItemType.NO_ITEM; /* sending request until once, and then resetting hasType value */
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.QUERY_PRIZES, (object)(byte)hasType);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.QUERY_PRIZES, (byte)hasType);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1114,7 +1114,7 @@ namespace Bralefen.User.Finance
                             request.prizeIdList[i] = selectItems[i];
                         }
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.REQUEST_GET_PRIZEITEMS, (object)request);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.REQUEST_GET_PRIZEITEMS, request);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1141,7 +1141,7 @@ namespace Bralefen.User.Finance
 
                         this.RemoveItemCompeleteEvent();
 
-                        Command command = new Command((byte)FinanceUserToServiceCommandType.REMOVE_PRIZES, (object)request);
+                        Command command = new Command((byte)FinanceUserToServiceCommandType.REMOVE_PRIZES, request);
                         this.m_serviceClient.SendCommand(command);
                         break;
                     }
@@ -1232,7 +1232,7 @@ namespace Bralefen.User.Finance
         /// 判斷送出要求至伺服器後時間差有沒有超過30秒
         /// </summary>
         /// <returns></returns>
-        private bool CanSendReqToServer()
+        private bool IsRequestWithinTimeout()
         {
             if (DateTime.MinValue != this.m_sendReqStartTime)  // 請求時間非預設值表示請求開始了
             {
@@ -1263,12 +1263,12 @@ namespace Bralefen.User.Finance
                 return;
             }
 
-            bool didAssign = false;
+            bool scanDone = false;
             int lastIndex = 0;
 
             do
             {
-                didAssign = true;
+                scanDone = true;
                 for (int i = lastIndex; i < this.m_prizesItemList.Count; i++)
                 {
                     var item = this.m_prizesItemList[i];
@@ -1286,12 +1286,12 @@ namespace Bralefen.User.Finance
                         // lastIndex is not advanced and the next item has moved into this
                         // position.
                         this.m_prizesItemList.RemoveAt(i);
-                        didAssign = false;
+                        scanDone = false;
                         break;
                     }
                     ++lastIndex;
                 }
-            } while (didAssign == false);
+            } while (scanDone == false);
 
             this.VitemDataReadyEvent();
             ShowReceiptResult();
