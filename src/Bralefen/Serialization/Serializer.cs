@@ -44,9 +44,9 @@ namespace Bralefen.Serialization
                 // branch, not only System.Collections.Generic.List.
                 if ("List`1" == type.Name)
                 {
-                    Type stringType = type.GetGenericArguments()[0];
+                    Type elementType = type.GetGenericArguments()[0];
                     MethodInfo method = ReflectionHelper.GetSerializationMethod("SerializeList");
-                    method = method.MakeGenericMethod(new Type[] { stringType });
+                    method = method.MakeGenericMethod(new Type[] { elementType });
                     object[] parameters = { stream, value, StringType.NONE };
                     method.Invoke(null, parameters);
                 }
@@ -454,9 +454,9 @@ namespace Bralefen.Serialization
                 Type type = value.GetType();
                 if ("List`1" == type.Name)
                 {
-                    Type stringType = type.GetGenericArguments()[0];
+                    Type elementType = type.GetGenericArguments()[0];
                     MethodInfo method = ReflectionHelper.GetSerializationMethod("DeserializeList");
-                    method = method.MakeGenericMethod(new Type[] { stringType });
+                    method = method.MakeGenericMethod(new Type[] { elementType });
                     object[] parameters = { stream, value, StringType.NONE };
                     method.Invoke(null, parameters);
                     value = (T)parameters[1];
