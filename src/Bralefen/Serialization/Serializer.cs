@@ -988,9 +988,8 @@ namespace Bralefen.Serialization
             // Only BIG5 and GB2312 may be set. The value stays NONE until it is set, and encoding
             // or decoding any string throws until then.
             set {
-                SerializationStringEncoding stringEncoding = value;
-                if (SerializationStringEncoding.BIG5 != stringEncoding && 
-                    SerializationStringEncoding.GB2312 != stringEncoding) {
+                if (SerializationStringEncoding.BIG5 != value && 
+                    SerializationStringEncoding.GB2312 != value) {
                     throw new SerializationException("Only big5 and gb2312 is accept for string encoding!");
                 }
                 s_defaultStringEncoding = value;
