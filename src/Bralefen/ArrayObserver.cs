@@ -59,7 +59,7 @@ namespace Bralefen
                     Tracer.WriteInfo(string.Format("  size: {0}, index: {1}", m_size, iu.key));
                     continue;
                 }
-                ItemEntry ie = m_items[(int)iu.key];
+                ItemEntry ie = m_items[iu.key];
                 // The erase flag is ignored here, so an erase entry sets the slot to its null
                 // item.
                 ie.item = iu.item;

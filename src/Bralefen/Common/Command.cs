@@ -58,8 +58,8 @@ namespace Bralefen.Common
 		public void Serialize(Stream stream)
 		{
 			BinaryWriter bw = new BinaryWriter(stream);
-			bw.Write((byte)type);
-			bw.Write((ushort)contentLength);
+			bw.Write(type);
+			bw.Write(contentLength);
 			bw.Write(contentData, 0, contentLength);
 		}
 		public void Deserialize(Stream stream)

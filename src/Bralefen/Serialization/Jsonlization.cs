@@ -312,7 +312,7 @@ namespace Bralefen.Serialization
 
         public static void Dejsonlize(JSONObject jsonObject, ref double value)
         {
-            value = (double)jsonObject.n;
+            value = jsonObject.n;
         }
 
         public static void Dejsonlize(JSONObject jsonObject, ref bool value)
@@ -322,7 +322,7 @@ namespace Bralefen.Serialization
 
         public static void Dejsonlize(JSONObject jsonObject, ref string value)
         {
-            value = (string)jsonObject.str;
+            value = jsonObject.str;
         }
 
         public static void Dejsonlize(JSONObject jsonObject, ref Jsonlizable value)

@@ -637,7 +637,7 @@ namespace Bralefen.Serialization
             ushort length = 0;
             Deserialize(stream, ref length);
             BinaryReader reader = new BinaryReader(stream);
-            byte[] valueBytes = reader.ReadBytes((int)length);
+            byte[] valueBytes = reader.ReadBytes(length);
             // Replaces the caller's stream with a new one; the passed instance only needs to be
             // non-null.
             value = new MemoryStream(valueBytes);
@@ -925,7 +925,7 @@ namespace Bralefen.Serialization
             int size = SizeOfType(field.GetType());
             while (alignment <= MAX_ALIGNMENT)
             {
-                int start = (int)off + padding;
+                int start = off + padding;
                 int end = start + size - 1;
                 if (start / alignment == end / alignment)
                 {
