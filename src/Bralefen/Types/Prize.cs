@@ -72,7 +72,7 @@ namespace Bralefen.Types
             private set;
         }
 
-        private uint m_prizeKind = 0;
+        private uint m_prizeKind = PrizeKind.INVALID;
         private string m_kindString = "0000";
         private string m_numberString = "0000";
         /// <summary>
@@ -100,34 +100,34 @@ namespace Bralefen.Types
             m_numberString = codeString.Substring(4,4);
             // Kind is reset on every parse. An unknown prefix, or "0002" followed by a number
             // other than the two listed, leaves kind 0 but still returns true.
-            m_prizeKind = 0;
+            m_prizeKind = PrizeKind.INVALID;
             switch (m_kindString)
             {
             case MONEY_FIRST_STRING:
                 if (ICOIN_SECOND_STRING == m_numberString)
                 {
-                    m_prizeKind = 2;
+                    m_prizeKind = PrizeKind.ICOIN;
                 }
                 else if (DIAMOND_SECOND_STRING == m_numberString)
                 {
-                    m_prizeKind = 6;
+                    m_prizeKind = PrizeKind.DIAMOND;
                 }
                 break;
             case GOLD_FIRST_STRING:
-                m_prizeKind = 3;
+                m_prizeKind = PrizeKind.GOLD;
                 break;
             case WEBPRIZE_FIRST_STRING:
-                m_prizeKind = 4;
+                m_prizeKind = PrizeKind.WEBPRIZE;
                 // The number is read as hex, and Convert.ToUInt32 throws FormatException on
                 // non-hex digits. vitemId and webPrizeId are set only for their own kind and
                 // otherwise keep any earlier value.
                 webPrizeId = System.Convert.ToUInt32(m_numberString, 16);
                 break;
             case SCRATCH_CARD_FIRST_STRING:
-                m_prizeKind = 5;
+                m_prizeKind = PrizeKind.SCRATCH_CARD;
                 break;
             case VITEM_FIRST_STRING:
-                m_prizeKind = 1;
+                m_prizeKind = PrizeKind.VITEM;
                 vitemId = System.Convert.ToUInt32(m_numberString, 16);
                 break;
             default:
@@ -144,7 +144,7 @@ namespace Bralefen.Types
         {
             get
             {
-                return (m_prizeKind == 2);
+                return (m_prizeKind == PrizeKind.ICOIN);
             }
         }
 
@@ -152,7 +152,7 @@ namespace Bralefen.Types
         {
             get
             {
-                return (m_prizeKind == 1);
+                return (m_prizeKind == PrizeKind.VITEM);
             }
         }
 
@@ -160,7 +160,7 @@ namespace Bralefen.Types
         {
             get
             {
-                return (m_prizeKind == 3);
+                return (m_prizeKind == PrizeKind.GOLD);
             }
         }
 
@@ -168,7 +168,7 @@ namespace Bralefen.Types
         {
             get
             {
-                return (m_prizeKind == 4);
+                return (m_prizeKind == PrizeKind.WEBPRIZE);
             }
         }
 
@@ -176,7 +176,7 @@ namespace Bralefen.Types
         {
             get
             {
-                return (m_prizeKind == 5);
+                return (m_prizeKind == PrizeKind.SCRATCH_CARD);
             }
         }
 
@@ -184,7 +184,7 @@ namespace Bralefen.Types
         {
             get
             {
-                return (m_prizeKind == 6);
+                return (m_prizeKind == PrizeKind.DIAMOND);
             }
         }
 

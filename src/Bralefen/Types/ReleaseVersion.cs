@@ -81,7 +81,7 @@ namespace Bralefen.Types
         public String FormatedString()
         {
             string fcountID = (CountryId.TAIWAN == country) ? "TW" : ((CountryId.HONGKONG == country) ? "HK" : ((CountryId.CHINA == country) ? "CN" : "??"));
-            string fPhaseID = (PhaseType.OFFICIAL == phase) ? "030" : ((PhaseType.BETA == phase) ? "020" : ((PhaseType.ALPHA == phase) ? "010" : ((((byte)phase) == 0) ? "000" : "???")));
+            string fPhaseID = (PhaseType.OFFICIAL == phase) ? "030" : ((PhaseType.BETA == phase) ? "020" : ((PhaseType.ALPHA == phase) ? "010" : ((PhaseType.DRAFT == phase) ? "000" : "???")));
             // Number must stay below 1000: the {1:000} format pads to three digits but prints more
             // digits for larger values.
             Solrotix.Assert.IsTrue(() => { return 1000 > number; });
