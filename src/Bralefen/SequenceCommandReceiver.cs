@@ -68,8 +68,7 @@ namespace Bralefen
 		public Item GetItemAt(int index)
 		{
 			Assert.IsTrue(() => m_items.Count > index);
-			Item item = m_items[index];
-			return item;
+			return m_items[index];
 		}
 		public void AssignTo(List<Item> items)
 		{

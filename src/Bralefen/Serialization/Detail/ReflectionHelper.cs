@@ -129,9 +129,7 @@ namespace Bralefen.Serialization.Detail
         public static PropertyInfo GetPropertyInfo(Type type, string memberName)
         {
             BindingFlags bindingAttr = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-            PropertyInfo propertyInfo = type.GetProperty(memberName, bindingAttr);
-
-            return propertyInfo;
+            return type.GetProperty(memberName, bindingAttr);
         }
 
         /// <summary>
