@@ -58,13 +58,8 @@ namespace Bralefen.Serialization
             {
                 MethodInfo method = ReflectionHelper.GetJsonlizationMethod(type, "Jsonlize");
 
-                //唯有Enum需要先轉換成內建型態，才能被反射
-                object newValue = type.IsEnum ? Activator.CreateInstance(Enum.GetUnderlyingType(type)) : value;
-                // The enum conversion above is overwritten, so the boxed enum itself is passed to
-                // the method found for its underlying type.
-                newValue = value;
-
-                object[] parameters = new object[] { jsonObject, name, newValue };
+                // An enum value is passed as it is, boxed, to the method found for its underlying type.
+                object[] parameters = new object[] { jsonObject, name, value };
                 method.Invoke(null, parameters);
             }
         }
