@@ -68,16 +68,16 @@ namespace Bralefen.Protocols {
         /// Chest requests 128 to 137 have the same numbers as their matching acknowledgements in
         /// FinanceServiceToUserCommandType.
         /// </summary>
-        TREASURE_CHEST_REQUEST_MAX_GRID = 128,  // term:chest-req-maxgrid
-        TREASURE_CHEST_REQUEST_CHESTES = 129, // term:chest-req-chests
-        TREASURE_CHEST_REQUEST_KEYS = 130,  // term:chest-req-keys
-        TREASURE_CHEST_REQUEST_TRADING_LIST = 131,  // term:chest-req-chestselling
-        TREASURE_CHEST_DELETE_CHEST = 132, // term:chest-delete-chest
-        TREASURE_CHEST_OPEN_CHEST = 133, // term:chest-open-chest
-        TREASURE_CHEST_MOVE_CHEST = 134, // term:chest-move-chest
-        TREASURE_CHEST_BUY_CHEST = 135, // term:chest-buy-chest
-        TREASURE_CHEST_SELL_CHEST = 136, // term:chest-sell-chest
-        TREASURE_CHEST_CANCEL_SELL_CHEST =137, // term:chest-cancel-sell-chest
+        TREASURE_CHEST_REQUEST_MAX_GRID = 128,
+        TREASURE_CHEST_REQUEST_CHESTES = 129,
+        TREASURE_CHEST_REQUEST_KEYS = 130,
+        TREASURE_CHEST_REQUEST_TRADING_LIST = 131,
+        TREASURE_CHEST_DELETE_CHEST = 132,
+        TREASURE_CHEST_OPEN_CHEST = 133,
+        TREASURE_CHEST_MOVE_CHEST = 134,
+        TREASURE_CHEST_BUY_CHEST = 135,
+        TREASURE_CHEST_SELL_CHEST = 136,
+        TREASURE_CHEST_CANCEL_SELL_CHEST =137,
         TREASURE_CHEST_MAX =159,
     }
 
