@@ -114,13 +114,7 @@ namespace Bralefen.Serialization.Detail
         {
             // Public and non-public instance fields both match, but static fields never do.
             BindingFlags bindingAttr = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-            FieldInfo fieldInfo = type.GetField(memberName, bindingAttr);
-            if (fieldInfo == null)
-            {
-                return null;
-            }
-
-            return fieldInfo;
+            return type.GetField(memberName, bindingAttr);
         }
 
         /// <summary>
