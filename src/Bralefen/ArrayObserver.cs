@@ -42,7 +42,7 @@ namespace Bralefen
             ItemEntry ie = m_items[index];
 			item = ie.item;
 		}
-		protected virtual void OnUpdate(Item i)
+		protected virtual void OnUpdate(Item item)
 		{
 		}
 		protected override void UpdateItems(Queue<ItemUpdate> items)
