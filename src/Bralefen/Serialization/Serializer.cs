@@ -44,9 +44,9 @@ namespace Bralefen.Serialization
                 // branch, not only System.Collections.Generic.List.
                 if ("List`1" == type.Name)
                 {
-                    Type stringType = type.GetGenericArguments()[0];
+                    Type elementType = type.GetGenericArguments()[0];
                     MethodInfo method = ReflectionHelper.GetSerializationMethod("SerializeList");
-                    method = method.MakeGenericMethod(new Type[] { stringType });
+                    method = method.MakeGenericMethod(new Type[] { elementType });
                     object[] parameters = { stream, value, StringType.NONE };
                     method.Invoke(null, parameters);
                 }
@@ -454,9 +454,9 @@ namespace Bralefen.Serialization
                 Type type = value.GetType();
                 if ("List`1" == type.Name)
                 {
-                    Type stringType = type.GetGenericArguments()[0];
+                    Type elementType = type.GetGenericArguments()[0];
                     MethodInfo method = ReflectionHelper.GetSerializationMethod("DeserializeList");
-                    method = method.MakeGenericMethod(new Type[] { stringType });
+                    method = method.MakeGenericMethod(new Type[] { elementType });
                     object[] parameters = { stream, value, StringType.NONE };
                     method.Invoke(null, parameters);
                     value = (T)parameters[1];
@@ -637,7 +637,7 @@ namespace Bralefen.Serialization
             ushort length = 0;
             Deserialize(stream, ref length);
             BinaryReader reader = new BinaryReader(stream);
-            byte[] valueBytes = reader.ReadBytes((int)length);
+            byte[] valueBytes = reader.ReadBytes(length);
             // Replaces the caller's stream with a new one; the passed instance only needs to be
             // non-null.
             value = new MemoryStream(valueBytes);
@@ -925,7 +925,7 @@ namespace Bralefen.Serialization
             int size = SizeOfType(field.GetType());
             while (alignment <= MAX_ALIGNMENT)
             {
-                int start = (int)off + padding;
+                int start = off + padding;
                 int end = start + size - 1;
                 if (start / alignment == end / alignment)
                 {
@@ -988,9 +988,8 @@ namespace Bralefen.Serialization
             // Only BIG5 and GB2312 may be set. The value stays NONE until it is set, and encoding
             // or decoding any string throws until then.
             set {
-                SerializationStringEncoding stringEncoding = value;
-                if (SerializationStringEncoding.BIG5 != stringEncoding && 
-                    SerializationStringEncoding.GB2312 != stringEncoding) {
+                if (SerializationStringEncoding.BIG5 != value && 
+                    SerializationStringEncoding.GB2312 != value) {
                     throw new SerializationException("Only big5 and gb2312 is accept for string encoding!");
                 }
                 s_defaultStringEncoding = value;
