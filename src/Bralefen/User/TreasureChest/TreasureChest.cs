@@ -1,134 +1,103 @@
-using Bralefen.Common;
-using System.Collections.Generic;
-using Solrotix;
+using System;
+using Bralefen.Serialization;
+using System.Linq.Expressions;
 
 namespace Bralefen.User.TreasureChest
 {
-    /// <summary>
-    /// Grid amount is clamped to the range 5 to 10; for example 3 becomes 5 and 12 becomes 10.
-    /// </summary>
-    public class MaxGrid
+    #region usertype
+
+    /// <summary>寶箱User Type</summary>
+    public class TreasureChest : Serializable
     {
-        uint m_amount = 5;
-
-        public uint amount 
-        {
-            get { return m_amount; }
-            set 
-            {
-                m_amount = value;
-                if (m_amount < DEFAULT_GRID_AMOUNT) 
-                { 
-                    m_amount = DEFAULT_GRID_AMOUNT;
-                }
-                else if (m_amount > MAX_GRID_AMOUNT) 
-                { 
-                    m_amount = MAX_GRID_AMOUNT;
-                } 
-            } 
-        }
-
-        const uint DEFAULT_GRID_AMOUNT = 5;
-        const uint MAX_GRID_AMOUNT = 10;
-    }
-
-    /// <summary>
-    /// Keeps chests in list order, plus a map from chest index to list position.
-    /// </summary>
-    public class Chests
-    {
-        public bool IsExist(uint chestIndex)
-        {
-            return m_chestsIsExist.ContainsKey(chestIndex);
-        }
-        public void AddChest(Bralefen.User.TreasureChest.TreasureChest chest)
-        {
-            // Dictionary.Add throws on a chest index already present, so a duplicate is refused
-            // before the list grows.
-            m_chestsIsExist.Add(chest.index, (uint)m_chestsArray.Count);
-            m_chestsArray.Add(chest);
-        }
-        public void RemoveChest(Bralefen.User.TreasureChest.TreasureChest chest)
-        {
-            uint arrayIndex = 0;
-            if (!m_chestsIsExist.TryGetValue(chest.index, out arrayIndex)) return;
-            if (arrayIndex >= m_chestsArray.Count) return;
-
-            m_chestsIsExist.Remove(chest.index);
-            m_chestsArray.RemoveAt((int)arrayIndex);
-            
-            // Removing shifts later positions down by one, so the whole map is rebuilt.
-            ResetChestsIsExist();
-        }
-        public void UnshiftChest(Bralefen.User.TreasureChest.TreasureChest chest)
-        {
-            // Inserting at the front moves every position by one, so the map is rebuilt.
-            m_chestsArray.Insert(0, chest);
-            ResetChestsIsExist();
-        }
-
-        public void UpdateChest(Bralefen.User.TreasureChest.TreasureChest chest)
-        {
-            uint arrayIndex = 0;
-            if (!m_chestsIsExist.TryGetValue(chest.index, out arrayIndex))
-            {
-                Tracer.WriteWarn("GetChest chest index : " + chest.index + " error?! ");
-                return;
-            }
-            if (arrayIndex >= m_chestsArray.Count)
-            {
-                Tracer.WriteWarn("GetChest chest arrayIndex : " + arrayIndex + " error?! ");
-                return;
-            }
-            m_chestsArray[(int)arrayIndex] = chest;
-        }
+        #region property
 
         /// <summary>
-        /// A missing chest yields a new default chest, not null.
+        /// 寶箱的索引ID
         /// </summary>
-        public Bralefen.User.TreasureChest.TreasureChest GetChest(uint chestIndex)
-        {
-            Bralefen.User.TreasureChest.TreasureChest chest = new User.TreasureChest.TreasureChest();
-            uint chestExist = 0;
-            if (!m_chestsIsExist.TryGetValue(chestIndex, out chestExist))
-            {
-                Tracer.WriteWarn("GetChest chest index : " + chestIndex + " error?! ");
-                return chest;
-            }
-            if (chestExist >= m_chestsArray.Count)
-            {
-                Tracer.WriteWarn("GetChest chest arrayIndex : " + chestExist + " error?! ");
-                return chest;
-            }
-
-            return m_chestsArray[(int)chestExist];
-        }
-
+        public uint index { get; set; }
         /// <summary>
-        /// Returns the live list; changing it directly leaves the index map stale.
+        /// 寶箱種類
         /// </summary>
-        public List<Bralefen.User.TreasureChest.TreasureChest> Get()
+        public TreasureChestKind kind { get; set; }
+        /// <summary>
+        /// 鑰匙花費
+        /// </summary>
+        public uint sellCost { get; set; }
+        /// <summary>
+        /// 交易次數
+        /// </summary>
+        public byte tradeTimes { get; set; }
+        /// <summary>
+        /// 是否開啟過一次寶箱
+        /// </summary>
+        public bool isUsed { get; set; }
+        /// <summary>
+        /// 是否為閃電幸運物品
+        /// </summary>
+        public bool isLightening { get; set; }
+        /// <summary>
+        /// 是否正在交易中
+        /// </summary>
+        public bool isOnTrading { get; set; }
+        /// <summary>
+        /// 資料來源
+        /// </summary>
+        public string source { get; set; }
+        /// <summary>
+        /// 寶箱結尾時間戳
+        /// </summary>
+        public DateTime endTime { get; set; }
+        /// <summary>
+        /// 鎖定效果結束時間戳
+        /// </summary>
+        public DateTime gridDeadline { get; set; }
+        /// <summary>
+        /// 寶箱是否過期
+        /// </summary>
+        public bool isExpired { get; set; }
+
+        #endregion //property
+
+        #region constructor
+
+        /// <summary>建構式</summary>
+        public TreasureChest()
         {
-            return m_chestsArray;
+            index = 0;
+            kind = TreasureChestKind.NONE;
+            sellCost = 0;
+            tradeTimes = 0;
+            isUsed = false;
+            isLightening = false;
+            isOnTrading = false;
+            source = string.Empty;
+            endTime = DateTime.MinValue;
+            gridDeadline = DateTime.MinValue;
+            isExpired = false;
         }
 
-        private void ResetChestsIsExist() 
+        #endregion //constructor
+
+        #region method
+
+        /// <summary>序列化</summary>
+        public void GetObjectData(SerializationInfo info)
         {
-            m_chestsIsExist.Clear();
-            for (int index = 0; index < m_chestsArray.Count; index++)
-            {
-                m_chestsIsExist.Add(m_chestsArray[index].index, (uint)index);
-            }
+            info.AddValue(() => index);
+            info.AddValue(() => kind);
+            info.AddValue(() => sellCost);
+            info.AddValue(() => tradeTimes);
+            info.AddValue(() => isUsed);
+            info.AddValue(() => isLightening);
+            info.AddValue(() => isOnTrading);
+            info.AddValue(() => source, StringType.WIDE);
+            info.AddValue(() => endTime);
+            info.AddValue(() => gridDeadline);
+            info.AddValue(() => isExpired);
         }
 
-        private Dictionary<uint, uint> m_chestsIsExist = new Dictionary<uint,uint>();
-        private List<Bralefen.User.TreasureChest.TreasureChest> m_chestsArray = new List<User.TreasureChest.TreasureChest>();
+        #endregion //method
     }
 
-    public class MatchFlagsHelper
-    {
-        public static bool Match(uint value, TreasureModelFlag flags) { return (uint)flags == (value & (uint)flags); }
-
-        public static bool Forbid(uint value, TreasureModelFlag flags) { return 0 == (value & (uint)flags); }
-    }
+    #endregion //usertype
 }
