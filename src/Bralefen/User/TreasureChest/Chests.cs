@@ -39,38 +39,38 @@ namespace Bralefen.User.TreasureChest
     {
         public bool IsExist(uint chestIndex)
         {
-            return m_chestsIsExist.ContainsKey(chestIndex);
+            return m_chestPositions.ContainsKey(chestIndex);
         }
         public void AddChest(Bralefen.User.TreasureChest.TreasureChest chest)
         {
             // Dictionary.Add throws on a chest index already present, so a duplicate is refused
             // before the list grows.
-            m_chestsIsExist.Add(chest.index, (uint)m_chestsArray.Count);
+            m_chestPositions.Add(chest.index, (uint)m_chestsArray.Count);
             m_chestsArray.Add(chest);
         }
         public void RemoveChest(Bralefen.User.TreasureChest.TreasureChest chest)
         {
             uint arrayIndex = 0;
-            if (!m_chestsIsExist.TryGetValue(chest.index, out arrayIndex)) return;
+            if (!m_chestPositions.TryGetValue(chest.index, out arrayIndex)) return;
             if (arrayIndex >= m_chestsArray.Count) return;
 
-            m_chestsIsExist.Remove(chest.index);
+            m_chestPositions.Remove(chest.index);
             m_chestsArray.RemoveAt((int)arrayIndex);
             
             // Removing shifts later positions down by one, so the whole map is rebuilt.
-            ResetChestsIsExist();
+            ResetChestPositions();
         }
         public void UnshiftChest(Bralefen.User.TreasureChest.TreasureChest chest)
         {
             // Inserting at the front moves every position by one, so the map is rebuilt.
             m_chestsArray.Insert(0, chest);
-            ResetChestsIsExist();
+            ResetChestPositions();
         }
 
         public void UpdateChest(Bralefen.User.TreasureChest.TreasureChest chest)
         {
             uint arrayIndex = 0;
-            if (!m_chestsIsExist.TryGetValue(chest.index, out arrayIndex))
+            if (!m_chestPositions.TryGetValue(chest.index, out arrayIndex))
             {
                 Tracer.WriteWarn("GetChest chest index : " + chest.index + " error?! ");
                 return;
@@ -89,19 +89,19 @@ namespace Bralefen.User.TreasureChest
         public Bralefen.User.TreasureChest.TreasureChest GetChest(uint chestIndex)
         {
             Bralefen.User.TreasureChest.TreasureChest chest = new User.TreasureChest.TreasureChest();
-            uint chestExist = 0;
-            if (!m_chestsIsExist.TryGetValue(chestIndex, out chestExist))
+            uint arrayIndex = 0;
+            if (!m_chestPositions.TryGetValue(chestIndex, out arrayIndex))
             {
                 Tracer.WriteWarn("GetChest chest index : " + chestIndex + " error?! ");
                 return chest;
             }
-            if (chestExist >= m_chestsArray.Count)
+            if (arrayIndex >= m_chestsArray.Count)
             {
-                Tracer.WriteWarn("GetChest chest arrayIndex : " + chestExist + " error?! ");
+                Tracer.WriteWarn("GetChest chest arrayIndex : " + arrayIndex + " error?! ");
                 return chest;
             }
 
-            return m_chestsArray[(int)chestExist];
+            return m_chestsArray[(int)arrayIndex];
         }
 
         /// <summary>
@@ -112,16 +112,16 @@ namespace Bralefen.User.TreasureChest
             return m_chestsArray;
         }
 
-        private void ResetChestsIsExist() 
+        private void ResetChestPositions() 
         {
-            m_chestsIsExist.Clear();
+            m_chestPositions.Clear();
             for (int index = 0; index < m_chestsArray.Count; index++)
             {
-                m_chestsIsExist.Add(m_chestsArray[index].index, (uint)index);
+                m_chestPositions.Add(m_chestsArray[index].index, (uint)index);
             }
         }
 
-        private Dictionary<uint, uint> m_chestsIsExist = new Dictionary<uint,uint>();
+        private Dictionary<uint, uint> m_chestPositions = new Dictionary<uint,uint>();
         private List<Bralefen.User.TreasureChest.TreasureChest> m_chestsArray = new List<User.TreasureChest.TreasureChest>();
     }
 
