@@ -244,7 +244,7 @@ namespace StandIn
         {
             RedirectContent content = RedirectCommand.InputRedirectCommand(command.contentData);
             inner = content.packageCommand;
-            return content.someIndex;
+            return content.index;
         }
     }
 }

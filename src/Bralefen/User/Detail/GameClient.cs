@@ -57,7 +57,7 @@ namespace Bralefen.User.Detail
                     break;
                 case BaseToUserCommandType.REDIRECT_FROM_GAME:
                     var content = RedirectCommand.InputRedirectCommand(command.contentData);
-                    if (gameIndex == content.someIndex)
+                    if (gameIndex == content.index)
                     {
                         m_callbacks.OnCommand(content.packageCommand);
                     }

@@ -274,7 +274,7 @@ namespace Bralefen.User.Detail
             {
                 case BaseToUserCommandType.REDIRECT_FROM_SERVICE:
                     RedirectContent redirect = RedirectCommand.InputRedirectCommand(command.contentData);
-                    OnServiceCommand((ServiceType)redirect.someIndex, redirect.packageCommand);
+                    OnServiceCommand((ServiceType)redirect.index, redirect.packageCommand);
                     break;
                 case BaseToUserCommandType.GAME_INDEX:
                 case BaseToUserCommandType.REDIRECT_FROM_GAME:

@@ -12,9 +12,9 @@ namespace Bralefen.User.Transceiver
         /// Wraps the command as a RedirectContent under the given type byte; the receiver reads the
         /// index, then the inner command.
         /// </summary>
-        public static Command OutputRedirectCommand(byte type, uint someIndex, Command command)
+        public static Command OutputRedirectCommand(byte type, uint index, Command command)
         {
-            var content = new RedirectContent(someIndex, command);
+            var content = new RedirectContent(index, command);
             var output = new Command(type);
             output.WriteObject(content);
             return output;
@@ -35,7 +35,7 @@ namespace Bralefen.User.Transceiver
 
     internal sealed class RedirectContent : Serializable
     {
-        private uint    m_someIndex;
+        private uint    m_index;
         private Command m_packageCommand;
 
         /// <summary>
@@ -43,13 +43,13 @@ namespace Bralefen.User.Transceiver
         /// </summary>
         public RedirectContent() //for deserialize
         {
-            m_someIndex = 0;
+            m_index = 0;
             m_packageCommand = new Command();
         }
 
         public RedirectContent(uint index, Command command)
         {
-            m_someIndex = index;
+            m_index = index;
             m_packageCommand = command;
         }
 
@@ -58,11 +58,11 @@ namespace Bralefen.User.Transceiver
         /// </summary>
         public void GetObjectData(SerializationInfo info)
         {
-            info.AddValue(() => m_someIndex);
+            info.AddValue(() => m_index);
             info.AddValue(() => m_packageCommand);
         }
 
-        public uint someIndex { get { return m_someIndex; } }
+        public uint index { get { return m_index; } }
         public Command packageCommand { get { return m_packageCommand; } }
     }
 }
