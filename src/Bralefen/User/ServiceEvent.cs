@@ -7,7 +7,6 @@ using Bralefen.Types;
 using Bralefen.Common;
 using Bralefen.Protocols;
 using Bralefen.Serialization;
-using DerivedSerializer = Bralefen.Serialization.Serializer;
 
 namespace Bralefen.User
 {

@@ -2,7 +2,6 @@ using System.IO;
 using Bralefen.Common;
 using Bralefen.Protocols;
 using Bralefen.Serialization;
-using DerivedSerializer = Bralefen.Serialization.Serializer;
 
 namespace Bralefen.User.Transceiver
 {
@@ -28,7 +27,7 @@ namespace Bralefen.User.Transceiver
             var input = new MemoryStream(content);
 
             var redirectContent = new RedirectContent();
-            DerivedSerializer.Deserialize(input, ref redirectContent);
+            Serializer.Deserialize(input, ref redirectContent);
             return redirectContent;
         }
     }
