@@ -34,7 +34,7 @@ namespace Bralefen.User.Admin
         public bool isReady { get { return (WorkingState.ONLINE == m_state || WorkingState.BUSY == m_state); } }
         public bool isBusy { get { return (WorkingState.BUSY == m_state); } }
 
-        public void StratBusy(string busyMessage)
+        public void StartBusy(string busyMessage)
         {
             // Busy is entered only from ONLINE; from OFFLINE or BUSY the call is logged and
             // ignored, keeping the earlier busyMessage.

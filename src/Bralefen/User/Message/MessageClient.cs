@@ -295,7 +295,7 @@ namespace Bralefen.User.Message
 
                 case AdminServiceToUserCommandType.MASTER_BUSY:
                     string masterName = cmd.ReadString(StringType.WIDE);
-                    m_serviceMaster.StratBusy(masterName);
+                    m_serviceMaster.StartBusy(masterName);
                     break;
 
                 case AdminServiceToUserCommandType.MASTER_FREE:
