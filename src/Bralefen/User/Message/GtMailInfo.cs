@@ -103,7 +103,7 @@ namespace Bralefen.User.Message
             Serializer.Deserialize(stream, ref newSize);
             // Size must leave room for the terminator inside the 201-character content buffer, so
             // 0..200 is accepted. Out-of-range input throws before any buffer is sized from it.
-            if (newSize < 0 || newSize > 201 - 1)
+            if (newSize < 0 || newSize > MailBasicTypes.ICALL_MAILCONTENT_LENGTH - 1)
             {
                 throw new InvalidDataException("Mail content size out of range: " + newSize);
             }

@@ -48,7 +48,7 @@ namespace Bralefen.User.Message
             Serializer.AdjustGtAlignment(stream, hasGot);
             Serializer.Serialize(stream, hasGot);
             // Content always uses a fixed 201-character field.
-            MailBasicTypes.SerializeString(stream, content, 201);
+            MailBasicTypes.SerializeString(stream, content, MailBasicTypes.ICALL_MAILCONTENT_LENGTH);
         }
 
         public void Deserialize(Stream stream)
@@ -80,7 +80,7 @@ namespace Bralefen.User.Message
             hasGot = newHasGot;
 
             // Unlike GtMailInfo, content is read at a fixed 201 characters, matching Serialize.
-            var newContent = new Char[201]; //含一個字串結束符號
+            var newContent = new Char[MailBasicTypes.ICALL_MAILCONTENT_LENGTH]; //含一個字串結束符號
             Serializer.AdjustGtAlignment(stream, newContent);
             Serializer.Deserialize(stream, ref newContent, StringType.NARROW);
             content = MailBasicTypes.changeToString(newContent);
