@@ -573,7 +573,7 @@ namespace Bralefen.User
 
                 for (uint i = 0; i < keys.Length; ++i)
                 {
-                    string key = keys[i] as string;
+                    string key = keys[i];
                     paramToString = paramToString + key + "=" + Uri.EscapeDataString(parameters[key]) + "&";
                 }
 

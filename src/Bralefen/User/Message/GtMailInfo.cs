@@ -143,7 +143,7 @@ namespace Bralefen.User.Message
  
             // Reads size + 1 characters (size 200 reads 201), so the content read length comes
             // from the wire, not a fixed width.
-            var newContent = new Char[(int)newSize + 1]; //含一個字串結束符號
+            var newContent = new Char[newSize + 1]; //含一個字串結束符號
             Serializer.AdjustGtAlignment(stream, newContent);
             Serializer.Deserialize(stream, ref newContent, StringType.NARROW);
             content = MailBasicTypes.changeToString(newContent);

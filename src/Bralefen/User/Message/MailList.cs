@@ -295,7 +295,7 @@ namespace Bralefen.User.Message
             m_mailContentMap[m_nowRequestContentIndex] = contentInfo;
             // Throws KeyNotFoundException if the index was never received in a list or as new
             // mail.
-            GtMailInfo mailInfo = (GtMailInfo)m_mailMap[m_nowRequestContentIndex];
+            GtMailInfo mailInfo = m_mailMap[m_nowRequestContentIndex];
             if (mailInfo != null)
             {
                 // Types 1 to 5 are system prize notices whose body is a comma list that
@@ -463,7 +463,7 @@ namespace Bralefen.User.Message
 
             // Throws KeyNotFoundException for an index never received; a deleted index gives null
             // and is only logged.
-            GtMailInfo mailData = (GtMailInfo)m_mailMap[mailIndex];
+            GtMailInfo mailData = m_mailMap[mailIndex];
             if (mailData != null)
             {
                 if (mailData.hasAttachment)
@@ -620,7 +620,7 @@ namespace Bralefen.User.Message
         /// </summary>
         private GtMailInfo DeleteMailDataFromMap(int mailIndex)
         {
-            GtMailInfo mailData = (GtMailInfo)m_mailMap[mailIndex];
+            GtMailInfo mailData = m_mailMap[mailIndex];
             m_mailMap[mailIndex] = null;
 
             return mailData;

@@ -348,7 +348,7 @@ namespace Bralefen.User.TreasureChest {
                     OnReceiveExpiredTradingNotice (command);
                     break;
                 default:
-                    Tracer.WriteWarn("Unknown TreasureBox command type: " + (byte)command.type);
+                    Tracer.WriteWarn("Unknown TreasureBox command type: " + command.type);
                     break;
             }
         }
