@@ -67,7 +67,7 @@ namespace Bralefen.User.TreasureChest {
         public TreasureChestModel (IUserClient userClinet) {
             m_serviceClient = userClinet.CreateServiceClient (ServiceType.FINANCE, OnCommand);
             // 初始化key map
-            for (TreasureChestKind kind = TreasureChestKind.NONE; (byte)kind < 6; kind++) {
+            for (TreasureChestKind kind = TreasureChestKind.NONE; kind < TreasureChestKind.MAX; kind++) {
                 m_keys.Add (0);
             }
         }
@@ -285,8 +285,8 @@ namespace Bralefen.User.TreasureChest {
             }
             // Codes 128 through 159 inclusive belong to treasure chests. Any other code is ignored
             // silently.
-            if( command.type >= 128 && 
-                command.type <= 159 ) {
+            if( type >= FinanceServiceToUserCommandType.TREASURE_CHEST_MIN && 
+                type <= FinanceServiceToUserCommandType.TREASURE_CHEST_MAX ) {
                 OnTreasureChestCommand(command);
             }
         }
@@ -603,7 +603,7 @@ namespace Bralefen.User.TreasureChest {
                 // A requested kind with value 0 accepts every kind. Otherwise only a chest of the
                 // currently requested kind is added, so the list keeps showing the kind being
                 // viewed.
-                if ((byte)m_requestTradingListChestKind == 0 || chest.kind == m_requestTradingListChestKind) {
+                if (m_requestTradingListChestKind == TreasureChestKind.NONE || chest.kind == m_requestTradingListChestKind) {
                     Trading trading = new Trading();
                     // A locally made listing has trading index 0 until a fresh trading list
                     // replaces it.
