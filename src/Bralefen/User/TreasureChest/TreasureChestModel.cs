@@ -111,7 +111,7 @@ namespace Bralefen.User.TreasureChest {
                 return;
             }
             m_requestingFlag |= (uint)TreasureModelFlag.MAX_GRID;
-            SendCommand (FinanceUserToServiceCommandType.TREASURE_CHEST_MIN);
+            SendCommand (FinanceUserToServiceCommandType.TREASURE_CHEST_REQUEST_MAX_GRID);
         }
 
         public void RequestChests () {
@@ -308,7 +308,7 @@ namespace Bralefen.User.TreasureChest {
         private void OnTreasureChestCommand(Command command) {
             FinanceServiceToUserCommandType type = (FinanceServiceToUserCommandType)command.type;
             switch (type) {
-                case FinanceServiceToUserCommandType.TREASURE_CHEST_MIN:
+                case FinanceServiceToUserCommandType.TREASURE_CHEST_REQUEST_MAX_GRID_ACK:
                     OnReceiveMaxGrid (command);
                     break;
                 case FinanceServiceToUserCommandType.TREASURE_CHEST_REQUEST_CHESTS_ACK:
