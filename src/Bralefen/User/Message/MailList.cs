@@ -32,7 +32,7 @@ namespace Bralefen.User.Message
         public event BaseMailDelegate OnIccSendTooFastEvent;
         public event BaseMailDelegate OnIccMsgBoxFullEvent;
         
-        private MessageClient m_messageClinet;
+        private MessageClient m_messageClient;
         private UserName m_userName = new UserName();
         
         /// <summary>
@@ -99,7 +99,7 @@ namespace Bralefen.User.Message
         /// </summary>
         public MailListModel(MessageClient messageClient)
         {
-            m_messageClinet = messageClient; 
+            m_messageClient = messageClient; 
             
             m_mailList = new List<GtMailInfo>();
             m_mailContentMap = new Dictionary<int, MailContentInfo>();
@@ -133,7 +133,7 @@ namespace Bralefen.User.Message
         //--------取得郵件--------------------
         public void PlayerLogin()
         {
-            m_userName = new UserName(m_messageClinet.userClient.nickname, m_messageClinet.userClient.accountId);
+            m_userName = new UserName(m_messageClient.userClient.nickname, m_messageClient.userClient.accountId);
             GetMailBaseREQ(IntDataType.FLASH_FOR_FLASH); //向Server請求flash
         }
         public void GetMailBaseREQ(IntDataType type)
@@ -143,7 +143,7 @@ namespace Bralefen.User.Message
             intData.self = m_userName;
 
             Command command = new Command((byte)Bralefen.Common.MessageType.GetMailBaseREQ, intData);
-            m_messageClinet.SendCommand(command);
+            m_messageClient.SendCommand(command);
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace Bralefen.User.Message
             intData.self = m_userName;
 
             Command command = new Command((byte)Bralefen.Common.MessageType.GetMailListREQ, intData);
-            m_messageClinet.SendCommand(command);
+            m_messageClient.SendCommand(command);
         }
 
         internal void OnReceiveMailList(Command cmd)
@@ -284,7 +284,7 @@ namespace Bralefen.User.Message
             reqData.self = m_userName;
 
             Command command = new Command((byte)Bralefen.Common.MessageType.GetMailContentREQ, reqData);
-            m_messageClinet.SendCommand(command);
+            m_messageClient.SendCommand(command);
         }
 
         internal void OnReceiveMailContent(Command cmd)
@@ -337,7 +337,7 @@ namespace Bralefen.User.Message
                     reqData.self = m_userName;
 
                     Command command = new Command((byte)Bralefen.Common.MessageType.UpdateMailREQ, reqData);
-                    m_messageClinet.SendCommand(command);
+                    m_messageClient.SendCommand(command);
 
                 }
             }
@@ -434,7 +434,7 @@ namespace Bralefen.User.Message
             glObj.hasAttachment = true;
 
             Command command = new Command((byte)Bralefen.Common.MessageType.InsertMailREQ, glObj);
-            m_messageClinet.SendCommand(command);
+            m_messageClient.SendCommand(command);
         }
         internal void OnReceiveSendMail(bool isSuccess)
         {
@@ -480,7 +480,7 @@ namespace Bralefen.User.Message
                 reqData.self = m_userName;
 
                 Command command = new Command((byte)Bralefen.Common.MessageType.DeleteMailREQ, reqData);
-                m_messageClinet.SendCommand(command);
+                m_messageClient.SendCommand(command);
 
                 m_nowDeleteIndex = mailIndex;
             }

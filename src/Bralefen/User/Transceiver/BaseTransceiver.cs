@@ -45,8 +45,8 @@ namespace Bralefen.User.Transceiver
             // Game indices run 0 to 63; the lower bound always holds for a uint.
             Assert.IsTrue(() => { return 0 <= gameIndex && gameIndex <= 63; });
 
-            Command rediectCommand = RedirectCommand.OutputRedirectCommand((byte)commandType, gameIndex, command);
-            SendCommand(rediectCommand);
+            Command redirectCommand = RedirectCommand.OutputRedirectCommand((byte)commandType, gameIndex, command);
+            SendCommand(redirectCommand);
         }
 
         public void SendCommandToService(ServiceType serviceType, Command command)
@@ -65,8 +65,8 @@ namespace Bralefen.User.Transceiver
 
             // The service type is narrowed to a byte and carried in the same index field used for
             // game indices.
-            Command rediectCommand = RedirectCommand.OutputRedirectCommand((byte)commandType, (byte)serviceType, command);
-            SendCommand(rediectCommand);
+            Command redirectCommand = RedirectCommand.OutputRedirectCommand((byte)commandType, (byte)serviceType, command);
+            SendCommand(redirectCommand);
         }
 
         #endregion Commands

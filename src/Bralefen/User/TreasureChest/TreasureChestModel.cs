@@ -64,8 +64,8 @@ namespace Bralefen.User.TreasureChest {
         /// The service client routes every finance reply to OnCommand, so the model receives
         /// replies only after it is constructed.
         /// </summary>
-        public TreasureChestModel (IUserClient userClinet) {
-            m_serviceClient = userClinet.CreateServiceClient (ServiceType.FINANCE, OnCommand);
+        public TreasureChestModel (IUserClient userClient) {
+            m_serviceClient = userClient.CreateServiceClient (ServiceType.FINANCE, OnCommand);
             // 初始化key map
             for (TreasureChestKind kind = TreasureChestKind.NONE; kind < TreasureChestKind.MAX; kind++) {
                 m_keys.Add (0);
