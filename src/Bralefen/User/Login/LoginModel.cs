@@ -16,13 +16,13 @@ namespace Bralefen.User.Login {
 
         // 事件
         public delegate void EventDelegate();
-        public delegate void EventDelegate_AccessDenyReason(Bralefen.Types.AccessDenyReason p1);
-        public delegate void EventDelegate_Gt1LoginTransceiverEventDesc(LanvaNix.Gt1LoginTransceiverEventDesc p1);
-        public delegate void EventDelegate_STRING_STRING(string p1, string p2);
+        public delegate void EventDelegate_AccessDenyReason(Bralefen.Types.AccessDenyReason reason);
+        public delegate void EventDelegate_Gt1LoginTransceiverEventDesc(LanvaNix.Gt1LoginTransceiverEventDesc desc);
+        public delegate void EventDelegate_STRING_STRING(string userName, string permitMessage);
         public event EventDelegate OnAccessDeniedEvent;
         public event EventDelegate_Gt1LoginTransceiverEventDesc OnFoundCentralStatusEvent;
-        public delegate void EventVerifyDelegate(HsEncodePic p1);
-        public delegate void EventVerifyResultDelegate(HsEncodeResult p1);
+        public delegate void EventVerifyDelegate(HsEncodePic hsEncodePic);
+        public delegate void EventVerifyResultDelegate(HsEncodeResult hsEncodeResult);
         public event EventVerifyDelegate OnReceiveVerifyPictureEvent;
         public event EventVerifyResultDelegate OnReceiveVerifyResultEvent;
         public event EventDelegate OnConnectFailedByVerifyEvent;
