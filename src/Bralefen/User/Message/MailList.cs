@@ -413,27 +413,27 @@ namespace Bralefen.User.Message
         }
 
         #region ----------寄Mail
-        public void RequestSendMail(string reciver, string title, string content)
+        public void RequestSendMail(string receiver, string title, string content)
         {
-            if (string.IsNullOrEmpty(reciver) || string.IsNullOrEmpty(title) || string.IsNullOrEmpty(content))
+            if (string.IsNullOrEmpty(receiver) || string.IsNullOrEmpty(title) || string.IsNullOrEmpty(content))
             {
                 if (OnSendMailFailEvent != null) OnSendMailFailEvent();
                 return;
             }
 
-            GtMailInfo glObj = new GtMailInfo();
-            glObj.toUser = m_userName;
-            glObj.senderName = reciver;
-            glObj.title = title;
-            glObj.content = content;
-            glObj.size = Big5Converter.ToBig5(content).Length;
-            glObj.type = (int)GT_MAIL_TYPE.NORMAL;
+            GtMailInfo mailInfo = new GtMailInfo();
+            mailInfo.toUser = m_userName;
+            mailInfo.senderName = receiver;
+            mailInfo.title = title;
+            mailInfo.content = content;
+            mailInfo.size = Big5Converter.ToBig5(content).Length;
+            mailInfo.type = (int)GT_MAIL_TYPE.NORMAL;
             // The outgoing record puts the user in toUser and the recipient in senderName, as the
             // server reads them.
-            glObj.isRead = true;
-            glObj.hasAttachment = true;
+            mailInfo.isRead = true;
+            mailInfo.hasAttachment = true;
 
-            Command command = new Command((byte)Bralefen.Common.MessageType.InsertMailREQ, glObj);
+            Command command = new Command((byte)Bralefen.Common.MessageType.InsertMailREQ, mailInfo);
             m_messageClient.SendCommand(command);
         }
         internal void OnReceiveSendMail(bool isSuccess)
