@@ -123,7 +123,7 @@ namespace Bralefen.User
             }
         }
 
-        private WebEnvironmentProductionType ConfirmDominBelongsToWebEnvironmentType()
+        private WebEnvironmentProductionType ConfirmDomainBelongsToWebEnvironmentType()
         {
             string domain = "devhost.example";
 
@@ -181,7 +181,7 @@ namespace Bralefen.User
                 return;
             }
 
-            WebEnvironmentProductionType webEnvironmentType = ConfirmDominBelongsToWebEnvironmentType();
+            WebEnvironmentProductionType webEnvironmentType = ConfirmDomainBelongsToWebEnvironmentType();
 
             if (WebEnvironmentProductionType.UNKNOWN != webEnvironmentType)
             {
