@@ -32,7 +32,7 @@ namespace Bralefen.User.Message
         public event BaseMailDelegate OnIccSendTooFastEvent;
         public event BaseMailDelegate OnIccMsgBoxFullEvent;
         
-        private MessageClient m_messageClinet;
+        private MessageClient m_messageClient;
         private UserName m_userName = new UserName();
         
         /// <summary>
@@ -99,7 +99,7 @@ namespace Bralefen.User.Message
         /// </summary>
         public MailListModel(MessageClient messageClient)
         {
-            m_messageClinet = messageClient; 
+            m_messageClient = messageClient; 
             
             m_mailList = new List<GtMailInfo>();
             m_mailContentMap = new Dictionary<int, MailContentInfo>();
@@ -133,7 +133,7 @@ namespace Bralefen.User.Message
         //--------取得郵件--------------------
         public void PlayerLogin()
         {
-            m_userName = new UserName(m_messageClinet.userClient.nickname, m_messageClinet.userClient.accountId);
+            m_userName = new UserName(m_messageClient.userClient.nickname, m_messageClient.userClient.accountId);
             GetMailBaseREQ(IntDataType.FLASH_FOR_FLASH); //向Server請求flash
         }
         public void GetMailBaseREQ(IntDataType type)
@@ -143,7 +143,7 @@ namespace Bralefen.User.Message
             intData.self = m_userName;
 
             Command command = new Command((byte)Bralefen.Common.MessageType.GetMailBaseREQ, intData);
-            m_messageClinet.SendCommand(command);
+            m_messageClient.SendCommand(command);
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace Bralefen.User.Message
             intData.self = m_userName;
 
             Command command = new Command((byte)Bralefen.Common.MessageType.GetMailListREQ, intData);
-            m_messageClinet.SendCommand(command);
+            m_messageClient.SendCommand(command);
         }
 
         internal void OnReceiveMailList(Command cmd)
@@ -284,7 +284,7 @@ namespace Bralefen.User.Message
             reqData.self = m_userName;
 
             Command command = new Command((byte)Bralefen.Common.MessageType.GetMailContentREQ, reqData);
-            m_messageClinet.SendCommand(command);
+            m_messageClient.SendCommand(command);
         }
 
         internal void OnReceiveMailContent(Command cmd)
@@ -295,7 +295,7 @@ namespace Bralefen.User.Message
             m_mailContentMap[m_nowRequestContentIndex] = contentInfo;
             // Throws KeyNotFoundException if the index was never received in a list or as new
             // mail.
-            GtMailInfo mailInfo = (GtMailInfo)m_mailMap[m_nowRequestContentIndex];
+            GtMailInfo mailInfo = m_mailMap[m_nowRequestContentIndex];
             if (mailInfo != null)
             {
                 // Types 1 to 5 are system prize notices whose body is a comma list that
@@ -337,7 +337,7 @@ namespace Bralefen.User.Message
                     reqData.self = m_userName;
 
                     Command command = new Command((byte)Bralefen.Common.MessageType.UpdateMailREQ, reqData);
-                    m_messageClinet.SendCommand(command);
+                    m_messageClient.SendCommand(command);
 
                 }
             }
@@ -413,28 +413,28 @@ namespace Bralefen.User.Message
         }
 
         #region ----------寄Mail
-        public void RequestSendMail(string reciver, string title, string content)
+        public void RequestSendMail(string receiver, string title, string content)
         {
-            if (string.IsNullOrEmpty(reciver) || string.IsNullOrEmpty(title) || string.IsNullOrEmpty(content))
+            if (string.IsNullOrEmpty(receiver) || string.IsNullOrEmpty(title) || string.IsNullOrEmpty(content))
             {
                 if (OnSendMailFailEvent != null) OnSendMailFailEvent();
                 return;
             }
 
-            GtMailInfo glObj = new GtMailInfo();
-            glObj.toUser = m_userName;
-            glObj.senderName = reciver;
-            glObj.title = title;
-            glObj.content = content;
-            glObj.size = Big5Converter.ToBig5(content).Length;
-            glObj.type = (int)GT_MAIL_TYPE.NORMAL;
+            GtMailInfo mailInfo = new GtMailInfo();
+            mailInfo.toUser = m_userName;
+            mailInfo.senderName = receiver;
+            mailInfo.title = title;
+            mailInfo.content = content;
+            mailInfo.size = Big5Converter.ToBig5(content).Length;
+            mailInfo.type = (int)GT_MAIL_TYPE.NORMAL;
             // The outgoing record puts the user in toUser and the recipient in senderName, as the
             // server reads them.
-            glObj.isRead = true;
-            glObj.hasAttachment = true;
+            mailInfo.isRead = true;
+            mailInfo.hasAttachment = true;
 
-            Command command = new Command((byte)Bralefen.Common.MessageType.InsertMailREQ, glObj);
-            m_messageClinet.SendCommand(command);
+            Command command = new Command((byte)Bralefen.Common.MessageType.InsertMailREQ, mailInfo);
+            m_messageClient.SendCommand(command);
         }
         internal void OnReceiveSendMail(bool isSuccess)
         {
@@ -463,7 +463,7 @@ namespace Bralefen.User.Message
 
             // Throws KeyNotFoundException for an index never received; a deleted index gives null
             // and is only logged.
-            GtMailInfo mailData = (GtMailInfo)m_mailMap[mailIndex];
+            GtMailInfo mailData = m_mailMap[mailIndex];
             if (mailData != null)
             {
                 if (mailData.hasAttachment)
@@ -480,7 +480,7 @@ namespace Bralefen.User.Message
                 reqData.self = m_userName;
 
                 Command command = new Command((byte)Bralefen.Common.MessageType.DeleteMailREQ, reqData);
-                m_messageClinet.SendCommand(command);
+                m_messageClient.SendCommand(command);
 
                 m_nowDeleteIndex = mailIndex;
             }
@@ -620,7 +620,7 @@ namespace Bralefen.User.Message
         /// </summary>
         private GtMailInfo DeleteMailDataFromMap(int mailIndex)
         {
-            GtMailInfo mailData = (GtMailInfo)m_mailMap[mailIndex];
+            GtMailInfo mailData = m_mailMap[mailIndex];
             m_mailMap[mailIndex] = null;
 
             return mailData;

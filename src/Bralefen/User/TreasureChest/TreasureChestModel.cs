@@ -64,10 +64,10 @@ namespace Bralefen.User.TreasureChest {
         /// The service client routes every finance reply to OnCommand, so the model receives
         /// replies only after it is constructed.
         /// </summary>
-        public TreasureChestModel (IUserClient userClinet) {
-            m_serviceClient = userClinet.CreateServiceClient (ServiceType.FINANCE, OnCommand);
+        public TreasureChestModel (IUserClient userClient) {
+            m_serviceClient = userClient.CreateServiceClient (ServiceType.FINANCE, OnCommand);
             // 初始化key map
-            for (TreasureChestKind kind = TreasureChestKind.NONE; (byte)kind < 6; kind++) {
+            for (TreasureChestKind kind = TreasureChestKind.NONE; kind < TreasureChestKind.MAX; kind++) {
                 m_keys.Add (0);
             }
         }
@@ -111,7 +111,7 @@ namespace Bralefen.User.TreasureChest {
                 return;
             }
             m_requestingFlag |= (uint)TreasureModelFlag.MAX_GRID;
-            SendCommand (FinanceUserToServiceCommandType.TREASURE_CHEST_MIN);
+            SendCommand (FinanceUserToServiceCommandType.TREASURE_CHEST_REQUEST_MAX_GRID);
         }
 
         public void RequestChests () {
@@ -285,8 +285,8 @@ namespace Bralefen.User.TreasureChest {
             }
             // Codes 128 through 159 inclusive belong to treasure chests. Any other code is ignored
             // silently.
-            if( command.type >= 128 && 
-                command.type <= 159 ) {
+            if( type >= FinanceServiceToUserCommandType.TREASURE_CHEST_MIN && 
+                type <= FinanceServiceToUserCommandType.TREASURE_CHEST_MAX ) {
                 OnTreasureChestCommand(command);
             }
         }
@@ -308,7 +308,7 @@ namespace Bralefen.User.TreasureChest {
         private void OnTreasureChestCommand(Command command) {
             FinanceServiceToUserCommandType type = (FinanceServiceToUserCommandType)command.type;
             switch (type) {
-                case FinanceServiceToUserCommandType.TREASURE_CHEST_MIN:
+                case FinanceServiceToUserCommandType.TREASURE_CHEST_REQUEST_MAX_GRID_ACK:
                     OnReceiveMaxGrid (command);
                     break;
                 case FinanceServiceToUserCommandType.TREASURE_CHEST_REQUEST_CHESTS_ACK:
@@ -348,7 +348,7 @@ namespace Bralefen.User.TreasureChest {
                     OnReceiveExpiredTradingNotice (command);
                     break;
                 default:
-                    Tracer.WriteWarn("Unknown TreasureBox command type: " + (byte)command.type);
+                    Tracer.WriteWarn("Unknown TreasureBox command type: " + command.type);
                     break;
             }
         }
@@ -603,7 +603,7 @@ namespace Bralefen.User.TreasureChest {
                 // A requested kind with value 0 accepts every kind. Otherwise only a chest of the
                 // currently requested kind is added, so the list keeps showing the kind being
                 // viewed.
-                if ((byte)m_requestTradingListChestKind == 0 || chest.kind == m_requestTradingListChestKind) {
+                if (m_requestTradingListChestKind == TreasureChestKind.NONE || chest.kind == m_requestTradingListChestKind) {
                     Trading trading = new Trading();
                     // A locally made listing has trading index 0 until a fresh trading list
                     // replaces it.
